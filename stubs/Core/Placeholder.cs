@@ -1,0 +1,2 @@
+// Stand-in for the Welririx framework (not the maker's code): placeholder so the assembly builds.
+namespace Welririx.Core { }
