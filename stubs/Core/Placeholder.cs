@@ -1,2 +1,0 @@
-// Stand-in for the Welririx framework (not the maker's code): placeholder so the assembly builds.
-namespace Welririx.Core { }
