@@ -36,10 +36,10 @@ namespace Welririx.Core.Data
         private static string s_path;
         private static string s_scriptFolder;
 
-        /// <summary>The database file; set by tests, otherwise from web.config.</summary>
+        /// <summary>The database file; set by tests, otherwise environment BILLING_DB (a test run's own file) or web.config.</summary>
         public static string Path
         {
-            get { return s_path ?? ResolveWebPath(Setting("DatabasePath"), "App_Data/billing.db"); }
+            get { return s_path ?? ResolveWebPath(Environment.GetEnvironmentVariable("BILLING_DB") ?? Setting("DatabasePath"), "App_Data/billing.db"); }
             set { s_path = value; Reset(); }
         }
 
