@@ -293,13 +293,8 @@ namespace Welririx.Billing
 								string sMessage = base.LoadLocalString("FKConstraintViolation", new string[0]);
 								res += base.OpenMessageBox(sMessage);
 								
-								//refresh the grid
-								GridState gsOperations3 = base.GetControlValContaining<GridState>(base.VContext.SourceID);
-							
-								if (gsOperations3 != null)
-								{
-									res += gsOperations3.Refresh(true);
-								}
+								//reload the grid, so the formula that was not deleted is listed again
+								res += this.LoadGridForFormulaPopUp();
 							}
 
 							//any exception, rollback the transaction

@@ -367,7 +367,7 @@ namespace Welririx.Billing
                     lobjResult = lobjResult + llngResult;
                     if (lobjResult.IsSuccess && !llngResult.IsNoDataFound)
                     {
-                        lobjResult = lobjResult + this.EnableControl("ebCode", false);
+                        lobjResult = lobjResult + this.EnableControl("ebInsertType", false);
                     }
                 }
             }

@@ -1282,12 +1282,9 @@ namespace Welririx.Billing
                             else if (dvGsDiscounted.Table.Rows.Count > 0)
                             {
                                 
-                                // Which path runs depends only on the counts. If the database
-                                // holds more links than the grid shows, this save only deletes.
-                                // Otherwise it only adds. Example: links {10, 11, 12} and grid
-                                // {10, 12} give 3 > 2, so the link to 11 is deleted and nothing is
-                                // added.
-                                if (objBillTypeLineItems.Count > dvGsDiscounted.Table.Rows.Count)
+                                // Links missing from the grid are deleted first, then grid rows
+                                // with no link are added. Example: links {10, 11} and grid
+                                // {10, 15}: the link to 11 is deleted and 15 is added.
                                 {
                                     alAlreadyAddedValues.Clear();
                                     foreach (IBillTypeLineItem objBillTypeLineItemTemp in objBillTypeLineItems)
@@ -1310,12 +1307,12 @@ namespace Welririx.Billing
                                         result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Critical, "FAIL Operation on DeleteLineItemChildKeyFromLineItem in AddOrRemoveRecordsFromLineItem().");
                                     }
                                 }
-                                else
+                                if (result.IsSuccess)
                                 {
                                     // The loaded links are copied into a small table of (setup
                                     // key, link key) so that each grid row can be looked up with
-                                    // DataTable.Select. Example: links {10} and grid {10, 15} give
-                                    // 1 <= 2, so only 15 is sent to be added.
+                                    // DataTable.Select. Example: links {10} and grid {10, 15}, so
+                                    // only 15 is sent to be added.
                                     foreach (IBillTypeLineItem objBillTypeLineItemTemp1 in objBillTypeLineItems)
                                     {
                                         dtCompListbtViewAllValues.Rows.Add(

@@ -440,6 +440,9 @@ namespace Welririx.Billing
                 action(intPrintOrder > 0 ? LineItemPresent : LineItemNotPresent, objBillTypeLineItemSetup, intPrintOrder);
             }
             LineItemNotPresent.AcceptChanges();
+            // The ordered rows are kept in their order, since move-left renumbers them by row position.
+            LineItemPresent.DefaultView.Sort = "gcLineItemPrintOrder";
+            LineItemPresent = LineItemPresent.DefaultView.ToTable();
             LineItemPresent.AcceptChanges();
 
             l_r += BindGrid(m_GRIDLineItem, LineItemNotPresent);

@@ -599,7 +599,7 @@ namespace  Welririx.Billing
                     // Code control is locked only when a record was actually found.
                     if (result.IsSuccess && !loadResult.IsNoDataFound)
                     {
-                        result += EnableControl("ebCode", false);
+                        result += EnableControl("ebMessageCode", false);
                     }
                 }
             }

@@ -329,6 +329,7 @@ namespace Welririx.Billing
         {
           l_strMenuText = Converter.CastToString(p_objMenuText[0]);
           l_treeBillTypes = (TreeSelectionState)l_objCurrentTreeState;
+          SaveStateValue("ViewOnly", l_strMenuText.StartsWith(m_VIEW_BILL_TYPE_ContextMenu));
 
           if (l_strMenuText.StartsWith(m_CREATE_BILL_TYPE_ContextMenu))
           {
@@ -363,8 +364,8 @@ namespace Welririx.Billing
           }
           else if (l_strMenuText.StartsWith(m_MODIFY_BILL_TYPE_ContextMenu) || l_strMenuText.StartsWith(m_VIEW_BILL_TYPE_ContextMenu))
           {
-            // Modify and View share one mode and one page. The menu text is passed on as the
-            // window title and is what tells them apart.
+            // Modify and View share one mode and one page; the menu text is the window title, and
+            // View (state "ViewOnly") makes each tab read-only as it is filled.
             int l_intBillTypeKey = Converter.CastToInt(l_treeBillTypes.ActionNodeId);
             SaveStateValue(m_SESSION_FORM_MODE, enumFORM_MODE.MODIFY_BILL_TYPE);
             SaveStateValue(m_SESSION_BILLTYPE_KEY, (int)l_intBillTypeKey);

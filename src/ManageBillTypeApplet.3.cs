@@ -232,7 +232,7 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            l_result += this.Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_DELIQUENCYDATEDAYSEditBox), LoadLocalString("InvalidDelinquentDateFormula", new string[0])));
+                            l_result += this.Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_DELIQUENCYDATEFORMULAEditBox), LoadLocalString("InvalidDelinquentDateFormula", new string[0])));
                         }
                     }
                     else
@@ -766,6 +766,7 @@ namespace Welririx.Billing
                     }
                 }
             }
+            if (Equals(GetStateValue("ViewOnly"), true)) l_result += FindChildControl(Page);
             return l_result;
         }
 
@@ -773,6 +774,7 @@ namespace Welririx.Billing
         {
             Result l_result = Result.Success;
             l_result += this.FillTab(this.VContext.SourceID, Converter.CastToString(p_BillDetails[0]), this.PagePath + m_BILLTYPEDELINQUENCY_ASCX);
+            if (Equals(GetStateValue("ViewOnly"), true)) l_result += FindChildControl(Page);
 
             return l_result;
         }
@@ -782,6 +784,7 @@ namespace Welririx.Billing
             Result l_result = Result.Success;
 
             l_result += this.FillTab(this.VContext.SourceID, Converter.CastToString(p_BillDetails[0]), this.PagePath + m_BILLTYPECOMMENTS_ASCX);
+            if (Equals(GetStateValue("ViewOnly"), true)) l_result += FindChildControl(Page);
 
             return l_result;
         }
@@ -855,6 +858,7 @@ namespace Welririx.Billing
             {
                 l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("swap_LineItemSetupSectionNullBillTypeSetupObj", new string[0]));
             }
+            if (Equals(GetStateValue("ViewOnly"), true)) l_result += FindChildControl(Page);
 
             return l_result;
         }

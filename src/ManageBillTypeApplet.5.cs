@@ -745,11 +745,11 @@ namespace Welririx.Billing
 			if(oEffectiveDateEditBox != null)
 			{
 				// get the user input from the date text box controls.
-				DateTime dtEffectiveDate = Convert.ToDateTime(oEffectiveDateEditBox);
+				DateTime dtEffectiveDate = Converter.CastToDateTime(oEffectiveDateEditBox);
 
 				if (oExpireDateEditBox != null)
 				{
-					DateTime dtExpireDate = Convert.ToDateTime(oExpireDateEditBox);
+					DateTime dtExpireDate = Converter.CastToDateTime(oExpireDateEditBox);
 
 					// Equals is added to reject to equate Effective and Expire Date
 

@@ -196,10 +196,9 @@ namespace Welririx.Billing
             Welririx.Core.Result objResult = Result.Success;
             bool bIsMaxGreater = false;
             string sEveD = NullDefault.StringDefault;
-            // Convert.ToDecimal turns a null control value into 0 and throws on text that is not a
-            // number.
-            decimal dPenaltyMinAmt = Convert.ToDecimal(GetControlValueContaining(m_PENALTYMINAMTEditBox));
-            decimal dPenaltyMaxAmt = Convert.ToDecimal(GetControlValueContaining(m_PENALTYMAXAMTEditBox));
+            // A null or empty control value counts as 0.
+            decimal dPenaltyMinAmt = Converter.CastToDecimal(GetControlValueContaining(m_PENALTYMINAMTEditBox));
+            decimal dPenaltyMaxAmt = Converter.CastToDecimal(GetControlValueContaining(m_PENALTYMAXAMTEditBox));
 
             // A maximum at or below the default decimal value is treated as "no maximum", so the
             // range check only applies when a positive maximum is entered.
@@ -325,12 +324,11 @@ namespace Welririx.Billing
                             }
                         }
 
-                        // Write-off settings are saved even when a save path only showed a message
-                        // and returned success, so they are stored whenever the line item was
-                        // valid.
+                        // Write-off settings are saved whenever the line item was valid and the bill
+                        // type has a key (a new one that only showed a Yes/No prompt has none yet).
                         if (objResult.IsSuccess)
                         {
-                            if (bValidLineItem)
+                            if (bValidLineItem && objBillType.BillTypeKey > 1)
                             {
                                 objResult += SetWriteOffSetups(objBillType);
                             }

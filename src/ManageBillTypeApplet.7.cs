@@ -87,6 +87,7 @@ namespace Welririx.Billing
 			{
 				objResult = objResult + LoadBatchProcessExceptionCollection();
 			}
+			if (Equals(GetStateValue("ViewOnly"), true)) objResult += FindChildControl(Page);
 			return (objResult);
 		}
 
@@ -520,6 +521,7 @@ namespace Welririx.Billing
 			{
 				objResult = objResult + LoadBillTypeInsertCollection();
 			}
+			if (Equals(GetStateValue("ViewOnly"), true)) objResult += FindChildControl(Page);
 			return (objResult);
 		}
 		public Result OnAddBillTypeInsert()
@@ -569,6 +571,7 @@ namespace Welririx.Billing
 					{
 						objResult = objResult + new Result( this, 9127998, ResultSeverity.Error, "Delete failed in OnDeleteBillTypeInsert()." );
 					}
+					objResult = objResult + RefreshBillTypeInsertsGrid();
 				}
 				else
 				{
@@ -679,6 +682,7 @@ namespace Welririx.Billing
 			{
 				objResult = objResult + LoadBillTypeMessageCollection();
 			}
+			if (Equals(GetStateValue("ViewOnly"), true)) objResult += FindChildControl(Page);
 			return (objResult);
 		}
 		public Result OnAddBillTypeMessage()
@@ -727,6 +731,7 @@ namespace Welririx.Billing
 					{
 						objResult = objResult + new Result( this, 9141997, ResultSeverity.Error, "Delete Fails in OnDeleteBillTypeMessage()." );
 					}
+					objResult = objResult + RefreshBillTypeMessagesGrid();
 				}
 				else
 				{

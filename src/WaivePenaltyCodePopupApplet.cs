@@ -114,8 +114,8 @@ namespace Welririx.Billing
 
 			string			strWaivePenaltyCode		= NullDefault.StringDefault;
 
-			// This reads the ebWaivePenaltyCode box, while InitialLoad fills ebPenaltyCode.
-			res += GetFormControlValue("SearchEdit_ebWaivePenaltyCode", ref strWaivePenaltyCode);
+			// The same box that InitialLoad fills.
+			res += GetFormControlValue("SearchEdit_ebPenaltyCode", ref strWaivePenaltyCode);
 			
 			DBOperativeCollection ANDwheres = new DBOperativeCollection();
 			DBOperativeCollection ORwheres = new DBOperativeCollection();

@@ -88,7 +88,7 @@ namespace Welririx.Billing.Tests
 			Html = r.Content.ReadAsStringAsync().Result;
 			if (r.StatusCode != HttpStatusCode.OK) throw new InvalidOperationException((int)r.StatusCode + " from " + Url + "\n" + Html);
 			Fields = new Dictionary<string, List<string>>();
-			foreach (Match m in Regex.Matches(Html, "<(input|select|textarea)\\b([^>]*)>(.*?</(select|textarea)>)?", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+			foreach (Match m in Regex.Matches(Html, "<(input|select|textarea)\\b([^>]*)>((?<=<(?:select|textarea)\\b[^>]*>).*?</(select|textarea)>)?", RegexOptions.Singleline | RegexOptions.IgnoreCase))
 			{
 				string attrs = m.Groups[2].Value, name = Attr(attrs, "name"), type = (Attr(attrs, "type") ?? "text").ToLower();
 				if (name == null || type == "button" || type == "submit" || Regex.IsMatch(attrs, "\\sdisabled\\b")) continue;

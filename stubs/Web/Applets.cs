@@ -263,10 +263,14 @@ namespace Welririx.UI.Web
         {
             var p = LivePage;
             var c = p == null ? null : (containing ? p.FindWxContaining(id) : p.FindWx(id)) as WxControl;
-            if (c != null) { c.Value = value; return Result.Success; }
+            // A value set on a bound control also goes into its component (as if posted back), so the
+            // component -> control binding at render does not undo it.
+            if (c != null) { c.Value = value; if (!string.IsNullOrEmpty(c.Bind)) ValueBinder.ToComponent(this, c.Bind, c.Value); return Result.Success; }
             var bag = FindBag(id, containing);
             if (bag == null) return new Result(this, 1, "Control not found: " + id);
             WxControl.SetBagValue(bag, value);
+            object bind;
+            if (bag.TryGetValue("Bind", out bind) && !string.IsNullOrEmpty(bind as string)) ValueBinder.ToComponent(this, (string)bind, WxControl.BagValue(bag));
             return Result.Success;
         }
 

@@ -3,15 +3,15 @@
 // Markup: <%@ Register TagPrefix="w" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx.Framework" %>, controls inside
 // <form runat="server">, e.g. <w:EditBox id="ebDesc" runat="server" Bind="BillType.Description" OnChangeRule="OnX"/>.
 // Attributes for rules (value = name of a public applet method):
-//   Button/CheckBox/TabPage: OnClickRule · EditBox: OnChangeRule, OnPopupRule (+ HasPopupButton="true") · DropDownBox: OnChangeRule
+//   Button/CheckBox/TabPage/Label: OnClickRule · EditBox: OnChangeRule, OnPopupRule (+ HasPopupButton="true") · DropDownBox: OnChangeRule
 //   TabPane: OnTabClickRule (used for pages without their own OnClickRule) · Tree: OnSelectRule, RootNodeId (default "Root"), RootText
 //   Grid: OnRowAddRuleId, OnRowChangeRuleId, OnRowDeleteRuleId, OnDoubleClickRuleId, KeyColumn, SortColumn, OrderIndexColumn, CanAdd, CanEdit,
 //         CanDelete, InlineEdit; columns as child <w:GridColumn id="gcX" runat="server" DataField="COLUMN" DisplayName="Title"/>
-//         (DataField defaults to the id).
+//         (DataField defaults to the id); Bind="CompId" of a collection in CompList fills the rows (DataField = property path).
 //   Bind="CompId.Property[.Property]" on EditBox, CheckBox, DropDownBox, Label, HTMLComments (CompId = id in the applet's CompList).
 //   EditBox: Required="true", DataType="Date|Integer|Decimal", TextMode="MultiLine". DropDownBox items: child
 //   <w:DropDownItem runat="server" Text="…" Value="…"/>. GroupArea/GroupBox: Title. Label/TextTemplate/HTMLComments: Text.
-//   Button: Text, PredefinedType="Save|New|Close|…". EditBoxes inside a SearchGridLayout are named "SearchEdit_<id>".
+//   Button: Text, PredefinedType="Save|New|Close|…" (a Close button without OnClickRule closes its window). EditBoxes inside a SearchGridLayout are named "SearchEdit_<id>".
 // Posting (plain HTML form): field __rule = rule name, __ruleArg = argument, __source = decorated name of the raising control;
 // inputs are named by the decorated name (prefix of loaded user controls + id, e.g. "tbBill_c_ebDesc"); check boxes post
 // "<name>=1" plus the hidden "<name>$present"; a tree posts "<tree>$action" = node id for a context-menu rule.
@@ -214,11 +214,14 @@ namespace Welririx.UI.Web.Controls
     public class Label : WxControl
     {
         public string Text { get { return Get("Text", ""); } set { Set("Text", value ?? ""); } }
+        /// <summary>A click on the label's text posts this rule (a link-like label).</summary>
+        public string OnClickRule { get { return Get("OnClickRule", ""); } set { Set("OnClickRule", value); } }
         internal override object Value { get { return Text; } set { Text = ValueBinder.Format(value); } }
         internal override string ValueProperty { get { return "Text"; } }
         protected override void RenderWx(HtmlTextWriter w, string name, bool disabled)
         {
-            w.Write("<span" + Css("wx-label") + " id=\"" + Enc(name) + "\">" + HttpUtility.HtmlEncode(Text) + "</span>");
+            w.Write("<span" + Css("wx-label") + " id=\"" + Enc(name) + "\"" + (!string.IsNullOrEmpty(OnClickRule) && !disabled ? Post("onclick", OnClickRule, name, null) : "")
+                    + ">" + HttpUtility.HtmlEncode(Text) + "</span>");
         }
     }
 
@@ -322,7 +325,8 @@ namespace Welririx.UI.Web.Controls
             string text = Text != "" ? Text : PredefinedType != PredefinedButtons.None ? PredefinedType.ToString() : ID;
             w.Write("<button type=\"button\"" + Css("wx-button") + " id=\"" + Enc(name) + "\"" + Dis(disabled)
                     + (!string.IsNullOrEmpty(ToolTip) ? " title=\"" + Enc(ToolTip) + "\"" : "")
-                    + (!string.IsNullOrEmpty(OnClickRule) && !disabled ? Post("onclick", OnClickRule, name, null) : "") + ">" + HttpUtility.HtmlEncode(text) + "</button>");
+                    + (!string.IsNullOrEmpty(OnClickRule) && !disabled ? Post("onclick", OnClickRule, name, null)
+                       : PredefinedType == PredefinedButtons.Close && !disabled ? Post("onclick", "__close", name, null) : "") + ">" + HttpUtility.HtmlEncode(text) + "</button>");
         }
     }
 

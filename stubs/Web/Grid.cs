@@ -216,6 +216,32 @@ namespace Welririx.UI.Web.Controls
 
         internal override object Value { get { SyncColumns(); return State; } set { } }
 
+        /// <summary>Bind="CompId" of a collection in CompList: one row per item, each DataField read as a property path
+        /// (e.g. "UserExceptionCode.Code"), else as the component's data value; rebound on every render (an open edit row stays).</summary>
+        internal override void SetBoundValue(object v)
+        {
+            var items = v as System.Collections.IEnumerable;
+            if (items == null || v is string) return;
+            var fields = Columns_().Select(c => c.DataField).Where(f => f != "").Distinct().ToList();
+            var t = new DataTable("Grid");
+            foreach (var f in fields) t.Columns.Add(f, typeof(object));
+            foreach (var item in items) t.Rows.Add(fields.Select(f => PathValue(item, f) ?? DBNull.Value).ToArray());
+            int edit = State.EditIndex;
+            State.AddData(t, false);
+            if (edit < t.Rows.Count) State.EditIndex = edit;
+        }
+
+        static object PathValue(object o, string path)
+        {
+            foreach (var part in path.Split('.'))
+            {
+                if (o == null) return null;
+                var p = o.GetType().GetProperty(part, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+                o = p != null ? p.GetValue(o, null) : o is IComponent ? ((IComponent)o).GetDataValue(part) : null;
+            }
+            return o;
+        }
+
         bool Allowed(int accessId)
         {
             if (accessId == 0) return true;
@@ -230,7 +256,9 @@ namespace Welririx.UI.Web.Controls
             SyncColumns();
             var s = State; string dn = DecoratedName;
             if (form[dn + "$present"] == null) return;
-            s.ResetEdits(); WasPosted = true;
+            // a message-box answer keeps the pending edits: its Yes/No handler reads them (e.g. DeletedKeys of a confirmed delete)
+            if (form["__rule"] != "__answer") s.ResetEdits();
+            WasPosted = true;
             var sel = (form.GetValues(dn + "$sel") ?? new string[0]).Select(Int).Where(i => i >= 0).Distinct().ToList();
             var pick = form[dn + "$pick"];
             if (pick != null) sel = new List<int> { Int(pick) };
@@ -242,7 +270,8 @@ namespace Welririx.UI.Web.Controls
             if (rule == s.OnRowAddRuleId && rule != "" || rule == "__gridadd")
             {
                 string prefix = dn + "$new$";
-                if (form.AllKeys.Any(k => k != null && k.StartsWith(prefix)))
+                // an add row left blank adds no row (its rule still runs, e.g. to open an association window)
+                if (form.AllKeys.Any(k => k != null && k.StartsWith(prefix) && form[k] != ""))
                 {
                     var row = t.NewRow();
                     var cells = new GridCellCollection(s.Fields);

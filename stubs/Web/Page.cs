@@ -95,6 +95,7 @@ namespace Welririx.UI.Web.Controls
             }
             var src = FindWx(source) as WxControl;
             if (src != null && src.HandleRule(this, rule, args)) return;
+            if (rule == "__close") { Report(Applet.CloseModalView()); return; }
             if (rule.StartsWith("__")) return;
             object[] callArgs = args.Cast<object>().ToArray();
             if (callArgs.Length == 0 && src != null) callArgs = src.DefaultRuleArgs(rule);
@@ -315,8 +316,18 @@ namespace Welririx.UI.Web.Controls
             catch (Exception) { c.ValidationMessage = "Invalid value."; }
         }
 
+        /// <summary>A value the applet sets on a bound control, into the component; left as it is when it does not convert.</summary>
+        internal static void ToComponent(AppletBase applet, string bind, object value)
+        {
+            System.Reflection.PropertyInfo p;
+            var target = Resolve(applet, bind, out p);
+            if (target == null || !p.CanWrite) return;
+            try { p.SetValue(target, ConvertTo(value, p.PropertyType), null); } catch (Exception) { }
+        }
+
         internal static void ToControl(AppletBase applet, WxControl c)
         {
+            if (c is Grid && c.Bind.IndexOf('.') < 0) { c.SetBoundValue(applet.CompList.GetByID(c.Bind)); return; }
             System.Reflection.PropertyInfo p;
             var target = Resolve(applet, c.Bind, out p);
             if (target == null || !p.CanRead) return;
