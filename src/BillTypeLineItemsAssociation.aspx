@@ -18,7 +18,7 @@
 		<w:GridColumn id="gcBillingFamily" runat="server" DataField="BillingFamily" DisplayName="Family"/>
 		<w:GridColumn id="gcEffectiveDate" runat="server" DataField="EffectiveDate" DisplayName="Effective"/>
 		<w:GridColumn id="gcExpireDate" runat="server" DataField="ExpireDate" DisplayName="Expires"/>
-		<w:GridColumn id="gcIsDiscount" runat="server" DataField="IsDiscount" DisplayName="Discount"/>
+		<w:GridColumn id="gcIsDiscount" runat="server" DataField="IsDiscount" DisplayName="Discountable"/>
 	</w:Grid>
 </w:GroupArea>
 </form></body></html>

@@ -1,11 +1,8 @@
-using System;
 using Welririx.Core.Data;
 using Welririx.Core;
 
 namespace Welririx.Billing
 {
-	using UI.Web;
-	using UI.Web.Controls;
 	using Search;
 
 	/// <summary>

@@ -1,11 +1,9 @@
 using System;
-using System.Data;
 using Welririx.Core.Data;
 using Welririx.Core;
 
 namespace Welririx.Billing
 {
-	using UI.Web;
 	using UI.Web.Controls;
 	using Search;
 

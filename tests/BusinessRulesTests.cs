@@ -21,9 +21,7 @@ namespace Welririx.Billing.Tests
 
 		protected BillingDatabaseTest()
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (dir != null && !File.Exists(Path.Combine(dir, "src", "Database", "schema.sql"))) dir = Path.GetDirectoryName(dir);
-			Database.ScriptFolder = Path.Combine(dir, "src", "Database");
+			Database.ScriptFolder = WebSession.ScriptFolder();
 			Database.Path = m_File;
 			Database.Reset();
 		}

@@ -29,7 +29,16 @@ namespace Welririx.Billing.Tests
 		/// <summary>Points the billing components of this test process at the site's database (BILLING_DB of tests/run).</summary>
 		public static void UseSiteDatabase()
 		{
+			Welririx.Core.Data.Database.ScriptFolder = ScriptFolder();
 			Welririx.Core.Data.Database.Path = Environment.GetEnvironmentVariable("BILLING_DB");
+		}
+
+		/// <summary>src/Database of this checkout, so that a first use here creates the database as the site would.</summary>
+		public static string ScriptFolder()
+		{
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			while (dir != null && !System.IO.File.Exists(System.IO.Path.Combine(dir, "src", "Database", "schema.sql"))) dir = System.IO.Path.GetDirectoryName(dir);
+			return System.IO.Path.Combine(dir, "src", "Database");
 		}
 
 		public string Get(string path) { return Read(m_client.GetAsync(Root + path).Result); }

@@ -34,7 +34,7 @@ namespace Welririx.EventMaintenance
         public Result InitView(string owner, string eventName, string kind, string unused, string handlerKey)
         {
             var handler = new Welririx.Core.EventHandler { User = CurrentUser, HandlerKey = Converter.CastToInt(handlerKey) };
-            Result res = handler.HandlerKey > 0 ? handler.LoadByKey() : Result.NoDataFound(this);
+            Result res = handler.LoadByKey();
             if (!res.IsSuccess) return res;
             if (res.IsNoDataFound) return new Result(this, 6041, "Select the formula to edit.");
             return Open(handler, "Edit formula: " + eventName);
