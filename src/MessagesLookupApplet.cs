@@ -109,9 +109,7 @@ namespace Welririx.Billing
 				if (loGridState != null)
 				{
 					// Only the first added row is saved. Cell 0 holds the key, cell 1 the code and
-					// cell 2 the text. A null cell value throws. The shared component is cleared first,
-					// so a key left by an earlier add or edit is not inserted again.
-					objMessages.Clear();
+					// cell 2 the text. A null cell value throws.
 					objMessages.Code = loGridState.AddedRows[0].Cells[1].Value.ToString();
 					objMessages.Text = loGridState.AddedRows[0].Cells[2].Value.ToString();
 					res += objMessages.Add();

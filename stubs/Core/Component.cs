@@ -170,7 +170,7 @@ namespace Welririx.Core.Business
             return LoadWhere(Database.QuoteName(KeyColumn) + " = @p0", args);
         }
 
-        /// <summary>INSERT of the set columns of the table; the new key is then set.</summary>
+        /// <summary>INSERT of the set columns of the table under a new key, which is then set.</summary>
         public virtual Result Add()
         {
             try
@@ -179,7 +179,7 @@ namespace Welririx.Core.Business
                 List<object> args = new List<object>();
                 foreach (KeyValuePair<string, object> kv in ColumnValues())
                 {
-                    if (string.Equals(kv.Key, KeyColumn, StringComparison.OrdinalIgnoreCase) && Converter.CastToInt(kv.Value) == 0) continue;
+                    if (string.Equals(kv.Key, KeyColumn, StringComparison.OrdinalIgnoreCase)) continue;
                     cols.Add(Database.QuoteName(kv.Key));
                     args.Add(kv.Value);
                 }
