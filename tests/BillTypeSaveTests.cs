@@ -12,17 +12,14 @@ namespace Welririx.Billing.Tests
 	[Collection("Database")]
 	public class BillTypeSaveTests
 	{
-		static string NewName() { return "BT" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(); }
+		static string NewName() { return WebSession.NewName("BT"); }
 
 		static WebSession Menu(string menu, int node)
 		{
-			var s = WebSession.Start();
-			s.Add("trBillType$action", node.ToString()).Post("OnClickBillTypesContextMenu", menu, "trBillType");
+			var s = WebSession.Menu(menu, node);
 			WebSession.UseSiteDatabase();
 			return s;
 		}
-
-		static WebSession Tab(WebSession s, string tab, string rule) { s.Add("tbBillInfo$tab", tab).Post(rule, tab, "tbBillInfo"); return s; }
 
 		/// <summary>Creates a current Utility bill type through the Add page; returns its key.</summary>
 		static int Create(string name, string description = "Created")
@@ -68,10 +65,10 @@ namespace Welririx.Billing.Tests
 		public void DelinquencyWriteOffAndCommentFieldsAreStored()
 		{
 			int key = Create(NewName());
-			var s = Tab(Menu("Update Bill Type Setup", key), "tbDelinquency", "swap_DelinquencySection");
+			var s = Menu("Update Bill Type Setup", key).Tab("tbDelinquency");
 			s.Set("ebDueDateDays", "21").Set("ebMinAmount", "2").Set("ebMaxAmount", "40").Set("ebDropBalanceTo", "3.5").Set("ebAdjustmentReason", "Small")
 				.Set("ebLiensStatus", "Filed");
-			Tab(s, "tbComments", "swap_CommentSection").Set("HTMLComments", "Quarterly bill").Post("OnClickSaveBillType", "", "btnSave");
+			s.Tab("tbComments").Set("HTMLComments", "Quarterly bill").Post("OnClickSaveBillType", "", "btnSave");
 			Assert.Contains("ManageBillType.aspx", s.Url);
 			Assert.Equal(21L, Convert.ToInt64(Column("BillType", "DueDateDays", key)));
 			Assert.Equal(40m, Convert.ToDecimal(Column("BillType", "MaxAmount", key)));
@@ -90,7 +87,7 @@ namespace Welririx.Billing.Tests
 		{
 			int key = Create(NewName());
 			var s = Menu("Update Bill Type Setup", key);
-			if (tab == "tbDelinquency") Tab(s, tab, "swap_DelinquencySection").Set("ebMinAmount", "5");
+			if (tab == "tbDelinquency") s.Tab(tab).Set("ebMinAmount", "5");
 			if (box == "ebExpireDate") value = DateTime.Today.AddDays(int.Parse(value)).ToString("yyyy-MM-dd");
 			s.Set(box, value).Set("ebDesc", "Not saved").Post("OnClickSaveBillType", "", "btnSave");
 			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
@@ -126,7 +123,7 @@ namespace Welririx.Billing.Tests
 			Assert.Contains("id=\"btnSave\" disabled", s.Html);
 			Assert.Contains("name=\"ebDesc\" id=\"ebDesc\" disabled", s.Html);
 			Assert.Contains("name=\"tbBill_c_ebEffectiveDate\" id=\"tbBill_c_ebEffectiveDate\" disabled", s.Html);
-			Tab(s, "tbDelinquency", "swap_DelinquencySection");
+			s.Tab("tbDelinquency");
 			Assert.Contains("name=\"tbDelinquency_c_ebMaxAmount\" id=\"tbDelinquency_c_ebMaxAmount\" disabled", s.Html);
 			s = Menu("Update Bill Type Setup", key);
 			Assert.DoesNotContain("id=\"btnSave\" disabled", s.Html);

@@ -19,30 +19,17 @@ namespace Welririx.Billing.Tests
 		/// <summary>A new bill type opened for update on the exceptions tab; with codes, those are added through the popup.</summary>
 		static WebSession Open(out int key, params string[] codes)
 		{
-			var s = WebSession.Start();
-			WebSession.UseSiteDatabase();
-			var bt = new BillType { Name = "EXC" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(), Description = "Exception test",
-				BillingFamily = BillingFamily.Utility, EffectiveDate = DateTime.Today.AddDays(-10) };
-			bt.Add().Assert();
-			key = bt.BillTypeKey;
-			s.Add("trBillType$action", key.ToString()).Post("OnClickBillTypesContextMenu", "Update Bill Type Setup", "trBillType");
-			s.Add("tbBillInfo$tab", "tbExceptions").Post("swap_ExceptionSection", "tbExceptions", "tbBillInfo");
+			key = WebSession.NewBillType(WebSession.NewName("EXC"));
+			var s = WebSession.Update(key, "tbExceptions");
 			Assert.Contains("Batch Process Exceptions", s.Text);
 			foreach (string code in codes)
 			{
 				s.Post("OnAddUserExceptionCode", "", "btnAddUserExceptionCode");
 				Assert.Contains("Welririx.Search.axd", s.Url);
-				s.Add("sGrid$pick", Row(s, code).ToString()).Post("SelectRecord", "", "sGrid");
+				s.Add("sGrid$pick", s.Row(code).ToString()).Post("SelectRecord", "", "sGrid");
 				Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
 			}
 			return s;
-		}
-
-		/// <summary>Index of the grid row showing that text, -1 when none does.</summary>
-		static int Row(WebSession s, string text)
-		{
-			var m = Regex.Match(s.Html, "<tr data-row=\"(\\d+)\"[^>]*>(?:(?!</tr>).)*<td>" + Regex.Escape(text) + "</td>", RegexOptions.Singleline);
-			return m.Success ? int.Parse(m.Groups[1].Value) : -1;
 		}
 
 		/// <summary>Stored severity of the code on the bill type, null when the code is not on it.</summary>
@@ -54,13 +41,13 @@ namespace Welririx.Billing.Tests
 
 		static void SetProceedTo(WebSession s, string code, string level)
 		{
-			s.Post("__gridedit", Row(s, code).ToString(), Grid);
+			s.Post("__gridedit", s.Row(code).ToString(), Grid);
 			s.Set(Grid + "$edit$SeverityLevel", level).Post("OnChangeBatchProcessException", "", Grid);
 		}
 
 		static void Delete(WebSession s, string code, string answer)
 		{
-			s.Add(Grid + "$del", Row(s, code).ToString()).Post("OnDeleteBatchProcessException", "", Grid);
+			s.Add(Grid + "$del", s.Row(code).ToString()).Post("OnDeleteBatchProcessException", "", Grid);
 			Assert.Contains("Do you want to remove this exception from the bill type?", s.Text);
 			s.Answer(answer);
 		}
@@ -70,7 +57,7 @@ namespace Welririx.Billing.Tests
 		{
 			int key;
 			var s = Open(out key, "NEGBAL");
-			Assert.True(Row(s, "NEGBAL") >= 0, s.Html);
+			Assert.True(s.Row("NEGBAL") >= 0, s.Html);
 			Assert.Contains("Account has a credit balance", s.Text);
 			Assert.Equal(1, Converter.CastToInt(Severity(key, "NEGBAL")));
 		}
@@ -82,7 +69,7 @@ namespace Welririx.Billing.Tests
 			var s = Open(out key, "ZEROBILL");
 			SetProceedTo(s, "ZEROBILL", "Warning3");
 			Assert.Equal(3, Converter.CastToInt(Severity(key, "ZEROBILL")));
-			Assert.True(Row(s, "Warning3") >= 0, s.Html);
+			Assert.True(s.Row("Warning3") >= 0, s.Html);
 		}
 
 		[Fact]
@@ -91,10 +78,10 @@ namespace Welririx.Billing.Tests
 			int key;
 			var s = Open(out key, "HIGHBILL");
 			Delete(s, "HIGHBILL", "No");
-			Assert.True(Row(s, "HIGHBILL") >= 0, s.Html);
+			Assert.True(s.Row("HIGHBILL") >= 0, s.Html);
 			Assert.NotNull(Severity(key, "HIGHBILL"));
 			Delete(s, "HIGHBILL", "Yes");
-			Assert.Equal(-1, Row(s, "HIGHBILL"));
+			Assert.Equal(-1, s.Row("HIGHBILL"));
 			Assert.Null(Severity(key, "HIGHBILL"));
 		}
 
@@ -117,9 +104,9 @@ namespace Welririx.Billing.Tests
 			var s = Open(out key, "ESTREADING");
 			Database.Execute("INSERT INTO UserException (BatchProcessExceptionKey, Message) SELECT BatchProcessExceptionKey, 'raised' FROM BatchProcessException"
 				+ " WHERE Process = @p0", key);
-			s.Add(Grid + "$del", Row(s, "ESTREADING").ToString()).Post("OnDeleteBatchProcessException", "", Grid);
+			s.Add(Grid + "$del", s.Row("ESTREADING").ToString()).Post("OnDeleteBatchProcessException", "", Grid);
 			Assert.Contains("linked to user exceptions and cannot be removed", s.Text);
-			Assert.True(Row(s, "ESTREADING") >= 0, s.Html);
+			Assert.True(s.Row("ESTREADING") >= 0, s.Html);
 			Assert.NotNull(Severity(key, "ESTREADING"));
 		}
 	}

@@ -13,35 +13,11 @@ namespace Welririx.Billing.Tests
 	[Collection("Database")]
 	public class FormulaTests
 	{
-		static int NewBillType()
-		{
-			WebSession.Start();
-			WebSession.UseSiteDatabase();
-			var bt = new BillType { Name = "FRM" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(), Description = "Formula test",
-				BillingFamily = BillingFamily.Utility, EffectiveDate = DateTime.Today.AddDays(-10) };
-			bt.Add().Assert();
-			return bt.BillTypeKey;
-		}
-
-		static WebSession Open(int key, string tab = "tbBill")
-		{
-			var s = WebSession.Start();
-			s.Add("trBillType$action", key.ToString()).Post("OnClickBillTypesContextMenu", "Update Bill Type Setup", "trBillType");
-			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
-			if (tab != "tbBill") s.Add("tbBillInfo$tab", tab).Post("swap_DelinquencySection", tab, "tbBillInfo");
-			return s;
-		}
+		static int NewBillType() { return WebSession.NewBillType(WebSession.NewName("FRM")); }
 
 		static object Column(string column, int key) { return Database.Scalar("SELECT " + column + " FROM BillType WHERE BillTypeKey = @p0", key); }
 
 		static string Value(WebSession s, string id) { return s.Fields[s.Name(id)][0]; }
-
-		/// <summary>Index of the popup grid's row with that formula name, -1 when it is not listed.</summary>
-		static int Row(WebSession s, string name)
-		{
-			var m = Regex.Match(s.Html, "<tr data-row=\"(\\d+)\"[^>]*>(?:(?!</tr>).)*<td>" + Regex.Escape(name) + "</td>", RegexOptions.Singleline);
-			return m.Success ? int.Parse(m.Groups[1].Value) : -1;
-		}
 
 		static string Save(WebSession s) { return s.Post("OnClickSaveBillType", "", "btnSave"); }
 
@@ -53,10 +29,10 @@ namespace Welririx.Billing.Tests
 		public void FormulaPickedInThePopupBecomesTheBillTypesAndIsSaved(string tab, string popupRule, string box, string column, string formula, int formulaKey)
 		{
 			int key = NewBillType();
-			var s = Open(key, tab);
+			var s = WebSession.Update(key, tab);
 			s.Post(popupRule, "", box);
 			Assert.Contains("BillTypeConditionFormulaPopup.aspx", s.Url);
-			int row = Row(s, formula);
+			int row = s.Row(formula);
 			Assert.True(row >= 0, s.Html);
 			s.Add("grdFormula$pick", row.ToString()).Post("OnDblClickGrid", formulaKey.ToString(), "grdFormula");
 			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
@@ -74,7 +50,7 @@ namespace Welririx.Billing.Tests
 		public void TypedFormulaNameIsResolvedAnUnknownOneRefusedAndABlankOneClears(string tab, string box, string rule, string message, string column, string formula, int formulaKey)
 		{
 			int key = NewBillType();
-			var s = Open(key, tab);
+			var s = WebSession.Update(key, tab);
 			s.Set(box, "No Such Formula").Post(rule, "", box);
 			Assert.Matches("<span class=\"validation\" data-for=\"[^\"]*_" + box + "\">" + Regex.Escape(message) + "</span>", s.Html);
 
@@ -84,7 +60,7 @@ namespace Welririx.Billing.Tests
 			Save(s);
 			Assert.Equal(formulaKey, Converter.CastToInt(Column(column, key)));
 
-			s = Open(key, tab);
+			s = WebSession.Update(key, tab);
 			Assert.Equal(formula, Value(s, box));
 			s.Set(box, " ").Post(rule, "", box);
 			Save(s);
@@ -95,7 +71,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void FormulaAddedEditedAndDeletedThroughThePopup()
 		{
-			var s = Open(NewBillType(), "tbDelinquency");
+			var s = WebSession.Update(NewBillType(), "tbDelinquency");
 			s.Post("OnDueDateFormula", "", "ebDueDate");
 			string name = "Due On Day " + Guid.NewGuid().ToString("N").Substring(0, 6);
 
@@ -103,7 +79,7 @@ namespace Welririx.Billing.Tests
 			Assert.Contains("Welririx.CodeEvent.axd", s.Url);
 			s.Set("ebName", name).Set("ebText", "return Bill.BillDate.AddDays(20);").Post("OnClickSave", "", "btnSave");
 			Assert.Contains("BillTypeConditionFormulaPopup.aspx", s.Url);
-			int row = Row(s, name);
+			int row = s.Row(name);
 			Assert.True(row >= 0, s.Html);
 			int formulaKey = Converter.CastToInt(Database.Scalar("SELECT EventHandlerKey FROM EventHandler WHERE HandlerDisplayName = @p0 AND WelririxEventKey = 2", name));
 
@@ -111,13 +87,13 @@ namespace Welririx.Billing.Tests
 			Assert.Equal(name, Value(s, "ebName"));
 			Assert.Equal("return Bill.BillDate.AddDays(20);", Value(s, "ebText"));
 			s.Set("ebName", name + " Edited").Post("OnClickSave", "", "btnSave");
-			Assert.Equal(-1, Row(s, name));
-			row = Row(s, name + " Edited");
+			Assert.Equal(-1, s.Row(name));
+			row = s.Row(name + " Edited");
 			Assert.True(row >= 0, s.Html);
 			Assert.Equal(name + " Edited", Database.Scalar("SELECT HandlerDisplayName FROM EventHandler WHERE EventHandlerKey = @p0", formulaKey));
 
 			s.Add("grdFormula$sel", row.ToString()).Add("grdFormula$del", row.ToString()).Post("OnClickDeleteFormula", "", "grdFormula");
-			Assert.Equal(-1, Row(s, name + " Edited"));
+			Assert.Equal(-1, s.Row(name + " Edited"));
 			Assert.Null(Database.Scalar("SELECT EventHandlerKey FROM EventHandler WHERE EventHandlerKey = @p0", formulaKey));
 		}
 
@@ -128,13 +104,13 @@ namespace Welririx.Billing.Tests
 			var formula = new Welririx.Core.EventHandler { WelririxEventKey = 1, HandlerDisplayName = "In Use " + Guid.NewGuid().ToString("N").Substring(0, 6) };
 			formula.Add().Assert();
 			Database.Execute("UPDATE BillType SET ConditionFormulaKey = @p0 WHERE BillTypeKey = @p1", formula.HandlerKey, key);
-			var s = Open(key);
+			var s = WebSession.Update(key);
 			s.Post("OnBillTypeConditionFormula", "", "ebCondition");
-			int row = Row(s, formula.HandlerDisplayName);
+			int row = s.Row(formula.HandlerDisplayName);
 
 			s.Add("grdFormula$sel", row.ToString()).Add("grdFormula$del", row.ToString()).Post("OnClickDeleteFormula", "", "grdFormula");
 			Assert.Contains("This formula is still in use and cannot be deleted.", s.Text);
-			Assert.True(Row(s, formula.HandlerDisplayName) >= 0, s.Html);
+			Assert.True(s.Row(formula.HandlerDisplayName) >= 0, s.Html);
 			Assert.NotNull(Database.Scalar("SELECT EventHandlerKey FROM EventHandler WHERE EventHandlerKey = @p0", formula.HandlerKey));
 		}
 
@@ -143,7 +119,7 @@ namespace Welririx.Billing.Tests
 		{
 			int key = NewBillType();
 			Database.Execute("INSERT INTO BillTypeLineItemSetup (BillTypeKey, LineItemSetupKey, IsDiscount) VALUES (@p0, 10, 'N')", key);
-			var s = Open(key);
+			var s = WebSession.Update(key);
 
 			s.Set("ddDiscountPenaltyType", "1").Post("OnSelectDiscountPenaltyType", "", "ddDiscountPenaltyType");
 			Assert.DoesNotContain("ddbDiscountPenalty", s.Html);
@@ -151,7 +127,7 @@ namespace Welririx.Billing.Tests
 			Assert.Matches("<option value=\"10\"[^>]*>EARLYDISC</option>", s.Html);
 			s.Set("ddbDiscountPenalty", "10").Post("OnDiscountPenaltySelected", "", "ddbDiscountPenalty");
 			s.Set("ebEarlyPaymentDiscountVariance", "1.5").Post("OnEarlyPaymentDiscountDateFormula", "", "ebEarlyPaymentDiscountDate");
-			s.Add("grdFormula$sel", Row(s, "Discount Within 10 Days").ToString()).Post("OnNavigationSelect", "", "btnSelect");
+			s.Add("grdFormula$sel", s.Row("Discount Within 10 Days").ToString()).Post("OnNavigationSelect", "", "btnSelect");
 			Assert.Equal("Discount Within 10 Days", Value(s, "ebEarlyPaymentDiscountFormula"));
 			Save(s);
 

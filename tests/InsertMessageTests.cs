@@ -17,21 +17,10 @@ namespace Welririx.Billing.Tests
 
 		static InsertMessageTests()
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (dir != null && !File.Exists(Path.Combine(dir, "src", "Resources", "Strings.resx"))) dir = Path.GetDirectoryName(dir);
-			StringResources.ResxPath = Path.Combine(dir, "src", "Resources", "Strings.resx");
+			StringResources.ResxPath = Path.Combine(WebSession.ScriptFolder(), "..", "Resources", "Strings.resx");
 		}
 
 		static string Str(string id) { return ServerApplication.Strings.LoadLocalString(id); }
-
-		/// <summary>Opens bill type 6 for update behind the tree and clicks a tab.</summary>
-		static WebSession Open(string tab, string rule)
-		{
-			var s = WebSession.Start();
-			s.Add("trBillType$action", "6").Post("OnClickBillTypesContextMenu", "Update Bill Type Setup", "trBillType");
-			s.Add("tbBillInfo$tab", tab).Post(rule, tab, "tbBillInfo");
-			return s;
-		}
 
 		/// <summary>Index and key of the grid row showing text.</summary>
 		static Match Row(WebSession s, string text)
@@ -65,7 +54,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void InsertIsAddedWithItsFormulaRefusedAsDuplicateOrMisdatedAndEdited()
 		{
-			var s = Open("tbInserts", "swap_InsertsSetup");
+			var s = WebSession.Update(6, "tbInserts");
 			s.Post("OnAddBillTypeInsert", "", "grdBillTypeInserts");
 			s.Set("ebInsertType", "Flyer " + m_Id).Set("ebEffectiveDate", "2025-01-01").Set("ebFormula", "Insert For New Accounts");
 			s.Post("OnChangeConditionFormula", "", "ebFormula");
@@ -93,7 +82,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void InsertDeletedIsGone()
 		{
-			var s = Open("tbInserts", "swap_InsertsSetup");
+			var s = WebSession.Update(6, "tbInserts");
 			AddInsert(s, "Gone " + m_Id);
 			var row = Row(s, "Gone " + m_Id);
 			s.Add(s.Name("grdBillTypeInserts$present").Replace("$present", "$del"), row.Groups[1].Value).Post("OnDeleteBillTypeInsert", row.Groups[2].Value, "grdBillTypeInserts");
@@ -105,7 +94,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void MessagePickedInTheLookupIsAddedRefusedAsDuplicateOrMisdatedAndEdited()
 		{
-			var s = Open("tbMessages", "swap_MessagesSetup");
+			var s = WebSession.Update(6, "tbMessages");
 			s.Post("OnAddBillTypeMessage", "", "grdBillTypeMessages");
 			PickNewMessage(s, "M" + m_Id);
 			Assert.Contains("value=\"Text M" + m_Id + "\"", s.Html);
@@ -138,7 +127,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void MessageDeletedIsGone()
 		{
-			var s = Open("tbMessages", "swap_MessagesSetup");
+			var s = WebSession.Update(6, "tbMessages");
 			AddMessage(s, "D" + m_Id);
 			var row = Row(s, "Text D" + m_Id);
 			s.Add(s.Name("grdBillTypeMessages$present").Replace("$present", "$del"), row.Groups[1].Value).Post("OnDeleteBillTypeMessage", row.Groups[2].Value, "grdBillTypeMessages");
@@ -150,7 +139,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void LookupEntriesAreAddedEditedAndDeleted()
 		{
-			var s = Open("tbMessages", "swap_MessagesSetup");
+			var s = WebSession.Update(6, "tbMessages");
 			s.Post("OnAddBillTypeMessage", "", "grdBillTypeMessages");
 			s.Post("OnMessageSearchPopup", "", "ebMessageText");
 			foreach (var code in new[] { "A" + m_Id, "B" + m_Id })

@@ -14,18 +14,6 @@ namespace Welririx.Billing.Tests
 	/// </summary>
 	public class LineItemTests
 	{
-		static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant(); }
-
-		/// <summary>A current Utility bill type with no line items.</summary>
-		static int NewBillType()
-		{
-			WebSession.UseSiteDatabase();
-			string name = Unique("LITEST");
-			Database.Execute("INSERT INTO BillType (BillType, Description, BillingFamily, EffectiveDate) VALUES (@p0, 'Line item test', 4, @p1)",
-				name, DateTime.Today.AddYears(-1));
-			return Converter.CastToInt(Database.Scalar("SELECT BillTypeKey FROM BillType WHERE BillType = @p0", name));
-		}
-
 		/// <summary>A current Utility principal line item setup (oneOff: 0 normal, 3 discount).</summary>
 		static LineItemSetup NewSetup(string code, int oneOff = 0)
 		{
@@ -50,24 +38,6 @@ namespace Welririx.Billing.Tests
 			return Converter.CastToString(Database.Scalar("SELECT " + column + " FROM BillTypeLineItemSetup WHERE BillTypeLineItemSetupKey = @p0", billTypeLineItemSetup));
 		}
 
-		/// <summary>Opens the bill type for update and clicks its line items tab.</summary>
-		static WebSession LineItemsTab(int billType)
-		{
-			var s = WebSession.Start();
-			s.Add("trBillType$action", billType.ToString()).Post("OnClickBillTypesContextMenu", "Update Bill Type Setup", "trBillType");
-			var tab = Regex.Match(s.Html, "data-rule=\"(\\w+)\" data-source=\"([^\"]*)\" data-arg=\"tbLineItems\"");
-			s.Add(tab.Groups[2].Value + "$tab", "tbLineItems").Post(tab.Groups[1].Value, "tbLineItems", tab.Groups[2].Value);
-			return s;
-		}
-
-		/// <summary>Adds "grid$field" = the row index of the row with that key (field sel, del or pick).</summary>
-		static WebSession Row(WebSession s, string grid, string field, int key)
-		{
-			string dn = Regex.Match(s.Html, "<table class=\"wx-grid\" id=\"([^\"]*" + grid + ")\"").Groups[1].Value;
-			string table = Regex.Match(s.Html, "<table class=\"wx-grid\" id=\"" + dn + "\">.*?</table>", RegexOptions.Singleline).Value;
-			return s.Add(dn + "$" + field, Regex.Match(table, "data-row=\"(\\d+)\" data-key=\"" + key + "\"").Groups[1].Value);
-		}
-
 		static string Grid(WebSession s, string grid)
 		{
 			return Regex.Match(s.Html, "<table class=\"wx-grid\" id=\"[^\"]*" + grid + "\">.*?</table>", RegexOptions.Singleline).Value;
@@ -76,7 +46,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void TheTabListsTheCurrentLineItemsAndTheToggleTheExpiredOnes()
 		{
-			var s = LineItemsTab(2);
+			var s = WebSession.Update(2, "tbLineItems");
 			string grid = Grid(s, "gdBillLineItems");
 			foreach (string code in new[] { "WATER", "SEWER", "CONNECT", "SENIORDISC", "LATESUR", "PENALTY", "EARLYDISC" }) Assert.Contains(">" + code + "<", grid);
 			Assert.DoesNotContain("METERRENT", grid);
@@ -98,10 +68,10 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void TwoSetupsAssociatedAreListedAndSaveWithoutASelectionIsRefused()
 		{
-			int billType = NewBillType();
-			string prefix = Unique("LA");
+			int billType = WebSession.NewBillType(WebSession.NewName("LITEST"), -365);
+			string prefix = WebSession.NewName("LA");
 			var a = NewSetup(prefix + "A"); var b = NewSetup(prefix + "B");
-			var s = LineItemsTab(billType);
+			var s = WebSession.Update(billType, "tbLineItems");
 			s.Post("OnClickBillTypePayOrder", "", "btnDefinePayOrder");
 			Assert.Contains("This bill type has no line item setups.", s.Text);
 
@@ -112,8 +82,8 @@ namespace Welririx.Billing.Tests
 			Assert.Contains("No line item setup is selected.", s.Text);
 			Assert.Contains("BillTypeLineItemsAssociation.aspx", s.Url);
 
-			Row(s, "grdLIneItemSetup", "sel", a.LineItemSetupKey);
-			Row(s, "grdLIneItemSetup", "sel", b.LineItemSetupKey).Post("OnAssociateLineItemSetupToBillType", "", "btnSave");
+			s.Mark("grdLIneItemSetup", "sel", a.LineItemSetupKey);
+			s.Mark("grdLIneItemSetup", "sel", b.LineItemSetupKey).Post("OnAssociateLineItemSetupToBillType", "", "btnSave");
 			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
 			Assert.Contains(">" + a.Code + "<", Grid(s, "gdBillLineItems"));
 			Assert.Contains(">" + b.Code + "<", Grid(s, "gdBillLineItems"));
@@ -123,26 +93,26 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void RemovingAsksFirstAndIsRefusedForLinkedLineItems()
 		{
-			int billType = NewBillType();
-			string prefix = Unique("LR");
+			int billType = WebSession.NewBillType(WebSession.NewName("LITEST"), -365);
+			string prefix = WebSession.NewName("LR");
 			int[] keys = Associate(billType, NewSetup(prefix + "DISC", 3), NewSetup(prefix + "CHILD"), NewSetup(prefix + "FREE"));
 			Assert.True(new BillTypeLineItem().AddBillTypeLineItemSetupChildKey(keys[0], new ArrayList { keys[1] }).IsSuccess);
-			var s = LineItemsTab(billType);
+			var s = WebSession.Update(billType, "tbLineItems");
 
-			Row(s, "gdBillLineItems", "del", keys[2]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
+			s.Mark("gdBillLineItems", "del", keys[2]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
 			Assert.Contains("Do you want to remove it from the bill type?", s.Text);
 			s.Answer("No");
 			Assert.Contains(">" + prefix + "FREE<", Grid(s, "gdBillLineItems"));
 			Assert.Equal(billType.ToString(), Column("BillTypeKey", keys[2]));
 
-			Row(s, "gdBillLineItems", "del", keys[2]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
+			s.Mark("gdBillLineItems", "del", keys[2]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
 			s.Answer("Yes");
 			Assert.DoesNotContain(prefix + "FREE", Grid(s, "gdBillLineItems"));
 			Assert.Equal("", Column("BillTypeKey", keys[2]));
 
-			Row(s, "gdBillLineItems", "del", keys[0]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
+			s.Mark("gdBillLineItems", "del", keys[0]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
 			Assert.Contains("linked as a parent", s.Text);
-			Row(s, "gdBillLineItems", "del", keys[1]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
+			s.Mark("gdBillLineItems", "del", keys[1]).Post("OnDeleteLineItemSetup", "", "gdBillLineItems");
 			Assert.Contains("linked as a child", s.Text);
 			Assert.Contains(">" + prefix + "CHILD<", Grid(s, "gdBillLineItems"));
 			Assert.Equal(billType.ToString(), Column("BillTypeKey", keys[0]));
@@ -152,12 +122,12 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void ALineItemDescriptionEditedFromTheListIsStored()
 		{
-			int billType = NewBillType();
-			var setup = NewSetup(Unique("LE"));
+			int billType = WebSession.NewBillType(WebSession.NewName("LITEST"), -365);
+			var setup = NewSetup(WebSession.NewName("LE"));
 			int[] keys = Associate(billType, setup);
-			var s = LineItemsTab(billType);
+			var s = WebSession.Update(billType, "tbLineItems");
 
-			Row(s, "gdBillLineItems", "pick", keys[0]).Post("OnClickLineItemEditLink", "", "gdBillLineItems");
+			s.Mark("gdBillLineItems", "pick", keys[0]).Post("OnClickLineItemEditLink", "", "gdBillLineItems");
 			Assert.Contains("ManageLineItem.aspx", s.Url);
 			Assert.Equal(setup.Code, s.Fields["ebCode"][0]);
 			s.Set("ebDescription", "Edited from the bill type").Post("OnClickSave", "", "btnSave");
@@ -170,10 +140,10 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void APayOrderReversedIsStored()
 		{
-			int billType = NewBillType();
-			string prefix = Unique("LP");
+			int billType = WebSession.NewBillType(WebSession.NewName("LITEST"), -365);
+			string prefix = WebSession.NewName("LP");
 			int[] keys = Associate(billType, NewSetup(prefix + "A"), NewSetup(prefix + "B"));
-			var s = LineItemsTab(billType);
+			var s = WebSession.Update(billType, "tbLineItems");
 			s.Post("OnClickBillTypePayOrder", "", "btnDefinePayOrder");
 			Assert.Contains("BillTypeLineItemPayOrder.aspx", s.Url);
 			// rows A principal, A penalty, B principal, B penalty: the last row is moved up to row 0, then to 1, then to 2
@@ -190,16 +160,16 @@ namespace Welririx.Billing.Tests
 		[InlineData("OnClickBillTypeCalculationOrder", "btnDefineCalculationOrder", "CalculationOrder")]
 		public void AnOrderMovedRightLeftAndClearedIsStored(string rule, string button, string column)
 		{
-			int billType = NewBillType();
-			string prefix = Unique("LO");
+			int billType = WebSession.NewBillType(WebSession.NewName("LITEST"), -365);
+			string prefix = WebSession.NewName("LO");
 			int[] keys = Associate(billType, NewSetup(prefix + "A"), NewSetup(prefix + "B"), NewSetup(prefix + "C"));
-			var s = LineItemsTab(billType);
+			var s = WebSession.Update(billType, "tbLineItems");
 			s.Post(rule, "", button);
 			Assert.Contains("BillTypeLineItemPrintOrder.aspx", s.Url);
-			Row(s, "grdLineItem", "sel", keys[2]).Post("OnClickMoveRight", "", "btnRightShift");
-			Row(s, "grdLineItem", "sel", keys[0]);
-			Row(s, "grdLineItem", "sel", keys[1]).Post("OnClickMoveRight", "", "btnRightShift");
-			Row(s, "grdPrintOrder", "sel", keys[0]).Post("OnClickMoveLeft", "", "btnLeftShift");
+			s.Mark("grdLineItem", "sel", keys[2]).Post("OnClickMoveRight", "", "btnRightShift");
+			s.Mark("grdLineItem", "sel", keys[0]);
+			s.Mark("grdLineItem", "sel", keys[1]).Post("OnClickMoveRight", "", "btnRightShift");
+			s.Mark("grdPrintOrder", "sel", keys[0]).Post("OnClickMoveLeft", "", "btnLeftShift");
 			s.Post("OnClickSave", "", "btnSave");
 			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
 			Assert.Equal("0,2,1", Column(column, keys[0]) + "," + Column(column, keys[1]) + "," + Column(column, keys[2]));

@@ -14,27 +14,6 @@ namespace Welririx.Billing.Tests
 	[Collection("Database")]
 	public class LookupTests
 	{
-		static int NewBillType(string name, int effectiveDays, int expireDays = 0)
-		{
-			WebSession.Start();
-			WebSession.UseSiteDatabase();
-			var bt = new BillType { Name = name, Description = "Lookup test", BillingFamily = BillingFamily.Utility, EffectiveDate = DateTime.Today.AddDays(effectiveDays) };
-			if (expireDays != 0) bt.ExpireDate = DateTime.Today.AddDays(expireDays);
-			bt.Add().Assert();
-			return bt.BillTypeKey;
-		}
-
-		static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(); }
-
-		static WebSession Open(int key, string tab = "tbBill")
-		{
-			var s = WebSession.Start();
-			s.Add("trBillType$action", key.ToString()).Post("OnClickBillTypesContextMenu", "Update Bill Type Setup", "trBillType");
-			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
-			if (tab != "tbBill") s.Add("tbBillInfo$tab", tab).Post("swap_DelinquencySection", tab, "tbBillInfo");
-			return s;
-		}
-
 		/// <summary>Opens the lookup from its box, searches for the text and returns the listed rows' first column.</summary>
 		static string[] Search(WebSession s, string popupRule, string box, string searchBox, string text)
 		{
@@ -65,11 +44,11 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void BillTypeNamePickedFromTheActiveBillTypesOfTheFamilyIsSaved()
 		{
-			string prefix = NewName("LK");
-			int key = NewBillType(prefix + "A", 30);
-			NewBillType(prefix + "B", -10);
-			NewBillType(prefix + "X", -400, -10);
-			var s = Open(key);
+			string prefix = WebSession.NewName("LK");
+			int key = WebSession.NewBillType(prefix + "A", 30);
+			WebSession.NewBillType(prefix + "B", -10);
+			WebSession.NewBillType(prefix + "X", -400, -10);
+			var s = WebSession.Update(key);
 			Assert.Equal(new[] { prefix + "A", prefix + "B" }, Search(s, "OnBillTypePopup", "ebBillType", "ebBillType", prefix).OrderBy(n => n));
 			Pick(s, prefix + "B");
 			Assert.Equal(prefix + "B", Value(s, "ebBillType"));
@@ -79,8 +58,8 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void CorrespondenceSetupPickedInTheLookupIsSaved()
 		{
-			int key = NewBillType(NewName("LKC"), -10);
-			var s = Open(key);
+			int key = WebSession.NewBillType(WebSession.NewName("LKC"), -10);
+			var s = WebSession.Update(key);
 			Assert.Equal(new[] { "3" }, Search(s, "OnClickBillCorrespondenceSetup", "ebBillCorrespondenceSetup", "Name", "Email"));
 			Pick(s, "3");
 			Assert.Equal("Email Bill Notice", Value(s, "ebBillCorrespondenceSetup"));
@@ -90,8 +69,8 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void PenaltyCodePickedInTheLookupIsSaved()
 		{
-			int key = NewBillType(NewName("LKP"), -10);
-			var s = Open(key, "tbDelinquency");
+			int key = WebSession.NewBillType(WebSession.NewName("LKP"), -10);
+			var s = WebSession.Update(key, "tbDelinquency");
 			Assert.Equal(new[] { "LATE10", "LATE5" }, Search(s, "OnPenaltyCodePopup", "ebPenaltyCode", "ebPenaltyCode", "late").OrderBy(n => n));
 			Pick(s, "LATE5");
 			Assert.Equal("LATE5", Value(s, "ebPenaltyCode"));
@@ -101,8 +80,8 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void WaivePenaltyCodeFoundByTheWaivablePenaltySearchIsSaved()
 		{
-			int key = NewBillType(NewName("LKW"), -10);
-			var s = Open(key, "tbDelinquency");
+			int key = WebSession.NewBillType(WebSession.NewName("LKW"), -10);
+			var s = WebSession.Update(key, "tbDelinquency");
 			Assert.Equal(new[] { "ADJCR" }, Search(s, "OnWaivePenaltyCodePopup", "ebWaivePenaltyCode", "ebPenaltyCode", "ADJCR"));
 			Pick(s, "ADJCR");
 			Assert.Equal("ADJCR", Value(s, "ebWaivePenaltyCode"));
@@ -112,8 +91,8 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void WriteOffAdjustmentTypeFromTheFamilysCreditAdjustmentsIsSaved()
 		{
-			int key = NewBillType(NewName("LKJ"), -10);
-			var s = Open(key, "tbDelinquency");
+			int key = WebSession.NewBillType(WebSession.NewName("LKJ"), -10);
+			var s = WebSession.Update(key, "tbDelinquency");
 			Assert.Equal(new[] { "ADJCR" }, Search(s, "OnClickAdjustmentTypePopup", "ebAdjustmentType", "ebCode", ""));
 			Pick(s, "ADJCR");
 			Assert.Equal("ADJCR", Value(s, "ebAdjustmentType"));
@@ -123,7 +102,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void ASearchThatMatchesNothingShowsAnEmptyGrid()
 		{
-			var s = Open(NewBillType(NewName("LKE"), -10), "tbDelinquency");
+			var s = WebSession.Update(WebSession.NewBillType(WebSession.NewName("LKE"), -10), "tbDelinquency");
 			Assert.Empty(Search(s, "OnWaivePenaltyCodePopup", "ebWaivePenaltyCode", "ebPenaltyCode", "NOSUCHCODE"));
 			Assert.Contains("<table class=\"wx-grid\"", s.Html);
 			Assert.DoesNotContain("wx-error", s.Html);
@@ -132,7 +111,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void AnAdjustmentCodeThatDoesNotExistIsRefusedBesideItsBox()
 		{
-			var s = Open(NewBillType(NewName("LKI"), -10), "tbDelinquency");
+			var s = WebSession.Update(WebSession.NewBillType(WebSession.NewName("LKI"), -10), "tbDelinquency");
 			s.Set("ebAdjustmentType", "NOSUCHCODE").Post("OnTextChangeAdjustmentType", "", "ebAdjustmentType");
 			Assert.Contains("The write-off adjustment code is not a valid line item setup.", s.Text);
 		}

@@ -60,17 +60,14 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void DeleteAsksAndYesRemovesNoKeeps()
 		{
-			WebSession.Start();
-			WebSession.UseSiteDatabase();
-			var bt = new BillType { Name = "DEL" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(), BillingFamily = BillingFamily.Utility, EffectiveDate = DateTime.Today };
-			bt.Add().Assert();
+			int key = WebSession.NewBillType(WebSession.NewName("DEL"), 0);
 			var s = WebSession.Start();
 			foreach (string answer in new[] { "No", "Yes" })
 			{
-				s.Add("trBillType$action", bt.BillTypeKey.ToString()).Post("OnClickBillTypesContextMenu", "Delete Bill Type Setup", "trBillType");
+				s.Add("trBillType$action", key.ToString()).Post("OnClickBillTypesContextMenu", "Delete Bill Type Setup", "trBillType");
 				Assert.Contains("Are you sure you want to delete this bill type?", s.Text);
 				s.Answer(answer);
-				Assert.Equal(answer == "No" ? 1 : 0, Converter.CastToInt(Database.Scalar("SELECT COUNT(*) FROM BillType WHERE BillTypeKey = @p0", bt.BillTypeKey)));
+				Assert.Equal(answer == "No" ? 1 : 0, Converter.CastToInt(Database.Scalar("SELECT COUNT(*) FROM BillType WHERE BillTypeKey = @p0", key)));
 			}
 		}
 
@@ -79,8 +76,7 @@ namespace Welririx.Billing.Tests
 		[InlineData(2, "This bill type is used by existing bills and cannot be deleted.")]
 		public void DeleteOfABillTypeInUseIsRefusedWithItsMessage(int key, string message)
 		{
-			var s = WebSession.Start();
-			s.Add("trBillType$action", key.ToString()).Post("OnClickBillTypesContextMenu", "Delete Bill Type Setup", "trBillType");
+			var s = WebSession.Menu("Delete Bill Type Setup", key);
 			Assert.Contains(message, s.Text);
 			Assert.DoesNotContain("Are you sure", s.Text);
 			WebSession.UseSiteDatabase();

@@ -12,30 +12,11 @@ namespace Welririx.Billing.Tests
 	/// </summary>
 	public class SurchargeDiscountTests
 	{
-		/// <summary>Opens bill type 2 for update and clicks its line items tab.</summary>
-		static WebSession LineItemsTab()
-		{
-			var s = WebSession.Start();
-			s.Add("trBillType$action", "2").Post("OnClickBillTypesContextMenu", "Update Bill Type Setup", "trBillType");
-			var tab = Regex.Match(s.Html, "data-rule=\"(\\w+)\" data-source=\"([^\"]*)\" data-arg=\"tbLineItems\"");
-			s.Add(tab.Groups[2].Value + "$tab", "tbLineItems").Post(tab.Groups[1].Value, "tbLineItems", tab.Groups[2].Value);
-			return s;
-		}
-
 		/// <summary>Picks a surcharge or discount line in the tab and opens its linked line items.</summary>
 		static WebSession Links(WebSession s, int parent)
 		{
 			s.Set("dpSurDisc", parent.ToString()).Post("OnClickLinkedSurchargeDiscountDropDrown", "", "btnLineItemSetupLink");
 			Assert.Contains("ManageBillTypeLineItem.aspx", s.Url);
-			return s;
-		}
-
-		/// <summary>Ticks the rows of a grid by their BillTypeLineItemSetupKey.</summary>
-		static WebSession Pick(WebSession s, string grid, params int[] keys)
-		{
-			string table = Regex.Match(s.Html, "<table class=\"wx-grid\" id=\"" + grid + "\">.*?</table>", RegexOptions.Singleline).Value;
-			foreach (int key in keys)
-				s.Add(grid + "$sel", Regex.Match(table, "data-row=\"(\\d+)\" data-key=\"" + key + "\"").Groups[1].Value);
 			return s;
 		}
 
@@ -55,7 +36,7 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void TheLineItemsTabListsTheSurchargesAndDiscountsByDisplayMode()
 		{
-			var s = LineItemsTab();
+			var s = WebSession.Update(2, "tbLineItems");
 			Assert.Contains("Surcharge and Discount Line Items", s.Text);
 			Assert.Matches("<option value=\"5\"[^>]*>SUR - Late payment surcharge - LATESUR \\(", s.Html);
 			Assert.Matches("<option value=\"4\"[^>]*>DISC - Senior citizen discount - SENIORDISC \\(", s.Html);
@@ -70,19 +51,19 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void ChildrenMovedToADiscountAreLinkedAndChildrenMovedBackAreUnlinkedOnSave()
 		{
-			var s = Links(LineItemsTab(), 4);
+			var s = Links(WebSession.Update(2, "tbLineItems"), 4);
 			Assert.Contains("<b>SENIORDISC</b>", s.Html);
-			Pick(s, "grdNonDiscountedLineItem", 2, 6).Post("OnClickMoveRight", "", "btnRightShift");
+			s.Mark("grdNonDiscountedLineItem", "sel", 2, 6).Post("OnClickMoveRight", "", "btnRightShift");
 			s.Post("OnClickSave", "", "btnSave");
 			Assert.Equal("1,2,6", Children(4));
 
-			Pick(Links(s, 4), "grdDiscounted", 6).Post("OnClickMoveLeft", "", "btnLeftShift");
+			Links(s, 4).Mark("grdDiscounted", "sel", 6).Post("OnClickMoveLeft", "", "btnLeftShift");
 			s.Post("OnClickSave", "", "btnSave");
 			Assert.Equal("1,2", Children(4));
 
 			// A link added and another removed in one save: both are stored.
-			Pick(Links(s, 4), "grdNonDiscountedLineItem", 6).Post("OnClickMoveRight", "", "btnRightShift");
-			Pick(s, "grdDiscounted", 2).Post("OnClickMoveLeft", "", "btnLeftShift");
+			Links(s, 4).Mark("grdNonDiscountedLineItem", "sel", 6).Post("OnClickMoveRight", "", "btnRightShift");
+			s.Mark("grdDiscounted", "sel", 2).Post("OnClickMoveLeft", "", "btnLeftShift");
 			s.Post("OnClickSave", "", "btnSave");
 			Assert.Equal("1,6", Children(4));
 		}
@@ -90,15 +71,15 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void ADisplayModeChangeWithPendingMovesAsksAndOnlyYesSavesThem()
 		{
-			var s = Links(LineItemsTab(), 5);
-			Pick(s, "grdNonDiscountedLineItem", 6).Post("OnClickMoveRight", "", "btnRightShift");
+			var s = Links(WebSession.Update(2, "tbLineItems"), 5);
+			s.Mark("grdNonDiscountedLineItem", "sel", 6).Post("OnClickMoveRight", "", "btnRightShift");
 			Mode(s, DisplayMode.All);
 			Assert.Contains("Do you want to save the updates.", s.Text);
 			s.Answer("No");
 			Assert.Equal("1,2", Children(5));
 			Assert.Contains("data-key=\"6\"", Regex.Match(s.Html, "id=\"grdNonDiscountedLineItem\">.*?</table>", RegexOptions.Singleline).Value);
 
-			Pick(s, "grdNonDiscountedLineItem", 6).Post("OnClickMoveRight", "", "btnRightShift");
+			s.Mark("grdNonDiscountedLineItem", "sel", 6).Post("OnClickMoveRight", "", "btnRightShift");
 			Mode(s, DisplayMode.LinkedActive);
 			s.Answer("Yes");
 			Assert.Equal("1,2,6", Children(5));

@@ -41,6 +41,59 @@ namespace Welririx.Billing.Tests
 			return System.IO.Path.Combine(dir, "src", "Database");
 		}
 
+		/// <summary>A name made unique, for the test's own rows.</summary>
+		public static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(); }
+
+		/// <summary>A Utility bill type of the test's own, stored in the site's database; returns its key.</summary>
+		public static int NewBillType(string name, int effectiveDays = -10, int expireDays = 0)
+		{
+			UseSiteDatabase();
+			var bt = new BillType { Name = name, Description = "Test", BillingFamily = BillingFamily.Utility, EffectiveDate = DateTime.Today.AddDays(effectiveDays) };
+			if (expireDays != 0) bt.ExpireDate = DateTime.Today.AddDays(expireDays);
+			bt.Add().Assert();
+			return bt.BillTypeKey;
+		}
+
+		/// <summary>Opens Bill Type Setup and posts a tree menu rule for a node (family id or bill type key), behind the licence check.</summary>
+		public static WebSession Menu(string menu, int node)
+		{
+			var s = Start();
+			s.Add("trBillType$action", node.ToString()).Post("OnClickBillTypesContextMenu", menu, "trBillType");
+			return s;
+		}
+
+		/// <summary>Opens a bill type for update through the tree's menu and clicks one of its tabs after the first.</summary>
+		public static WebSession Update(int key, string tab = "tbBill")
+		{
+			var s = Menu("Update Bill Type Setup", key);
+			Xunit.Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
+			return tab != "tbBill" ? s.Tab(tab) : s;
+		}
+
+		/// <summary>Clicks a tab page, posting the rule its button carries.</summary>
+		public WebSession Tab(string tab)
+		{
+			var m = Regex.Match(Html, "data-rule=\"(\\w+)\" data-source=\"([^\"]*)\" data-arg=\"" + tab + "\"");
+			Add(m.Groups[2].Value + "$tab", tab).Post(m.Groups[1].Value, tab, m.Groups[2].Value);
+			return this;
+		}
+
+		/// <summary>Marks grid rows by key, as their check box (field "sel"), delete ("del") or pick ("pick") button does.</summary>
+		public WebSession Mark(string grid, string field, params int[] keys)
+		{
+			string dn = Regex.Match(Html, "<table class=\"wx-grid\" id=\"([^\"]*" + grid + ")\"").Groups[1].Value;
+			string table = Regex.Match(Html, "<table class=\"wx-grid\" id=\"" + dn + "\">.*?</table>", RegexOptions.Singleline).Value;
+			foreach (int key in keys) Add(dn + "$" + field, Regex.Match(table, "data-row=\"(\\d+)\" data-key=\"" + key + "\"").Groups[1].Value);
+			return this;
+		}
+
+		/// <summary>Index of the grid row with a cell holding exactly text, -1 when none does.</summary>
+		public int Row(string text)
+		{
+			var m = Regex.Match(Html, "<tr data-row=\"(\\d+)\"[^>]*>(?:(?!</tr>).)*<td>" + Regex.Escape(text) + "</td>", RegexOptions.Singleline);
+			return m.Success ? int.Parse(m.Groups[1].Value) : -1;
+		}
+
 		public string Get(string path) { return Read(m_client.GetAsync(Root + path).Result); }
 
 		/// <summary>Sets an input whose name is, or ends with, the given id (e.g. "ebDesc" matches "tbBill_c_ebDesc").</summary>

@@ -65,6 +65,17 @@ namespace Welririx.Core
         {
             get { m_handlers.WelririxEventKey = Key; m_handlers.User = User; return m_handlers; }
         }
+
+        /// <summary>Loads the event of the owner moniker's business object; an event that does not exist fails (6040).</summary>
+        internal static Result LoadFor(IUser user, string ownerMoniker, string eventName, out WelririxEvent evt)
+        {
+            evt = new WelririxEvent { User = user, ProductFamilyName = Moniker.GetFamilyName(ownerMoniker),
+                BusinessObjectName = Moniker.GetCompName(ownerMoniker), Name = eventName };
+            Result res = evt.Load();
+            if (res.IsSuccess && res.IsNoDataFound)
+                return new Result(evt, 6040, ResultSeverity.Error, "Event '" + eventName + "' of " + ownerMoniker + " not found.");
+            return res;
+        }
     }
 
     /// <summary>Helpers for applets.</summary>
@@ -78,14 +89,9 @@ namespace Welririx.Core
         {
             handlerKey = NullDefault.IntDefault;
             handlerName = NullDefault.StringDefault;
-            WelririxEvent evt = new WelririxEvent { User = user };
-            evt.ProductFamilyName = Moniker.GetFamilyName(ownerMoniker);
-            evt.BusinessObjectName = Moniker.GetCompName(ownerMoniker);
-            evt.Name = eventName;
-            Result res = evt.Load();
+            WelririxEvent evt;
+            Result res = WelririxEvent.LoadFor(user, ownerMoniker, eventName, out evt);
             if (!res.IsSuccess) return res;
-            if (res.IsNoDataFound)
-                return new Result(this, 6040, ResultSeverity.Error, "Event '" + eventName + "' of " + ownerMoniker + " not found.");
             IEventHandlerCollection handlers = evt.AssociatedEvents;
             res += handlers.Load();
             if (!res.IsSuccess) return res;

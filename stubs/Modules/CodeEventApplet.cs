@@ -21,13 +21,9 @@ namespace Welririx.EventMaintenance
 
         public Result InitView(string owner, string eventName, string kind)
         {
-            var evt = new WelririxEvent { User = CurrentUser };
-            evt.ProductFamilyName = Moniker.GetFamilyName(owner);
-            evt.BusinessObjectName = Moniker.GetCompName(owner);
-            evt.Name = eventName;
-            Result res = evt.Load();
+            WelririxEvent evt;
+            Result res = WelririxEvent.LoadFor(CurrentUser, owner, eventName, out evt);
             if (!res.IsSuccess) return res;
-            if (res.IsNoDataFound) return new Result(this, 6040, "Event '" + eventName + "' of " + owner + " not found.");
             return Open(new Welririx.Core.EventHandler { User = CurrentUser, WelririxEventKey = evt.Key }, "New formula: " + eventName);
         }
 

@@ -236,7 +236,7 @@ namespace Welririx.UI.Web.Controls
             foreach (var part in path.Split('.'))
             {
                 if (o == null) return null;
-                var p = o.GetType().GetProperty(part, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+                var p = ValueBinder.Prop(o, part);
                 o = p != null ? p.GetValue(o, null) : o is IComponent ? ((IComponent)o).GetDataValue(part) : null;
             }
             return o;

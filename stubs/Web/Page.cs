@@ -281,7 +281,7 @@ namespace Welririx.UI.Web.Controls
             return v.ToString();
         }
 
-        static System.Reflection.PropertyInfo Prop(object target, string name)
+        internal static System.Reflection.PropertyInfo Prop(object target, string name)
         {
             var flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase;
             var p = target.GetType().GetProperty(name, flags);
@@ -309,20 +309,16 @@ namespace Welririx.UI.Web.Controls
 
         internal static void ToComponent(AppletBase applet, WxControl c)
         {
-            System.Reflection.PropertyInfo p;
-            var target = Resolve(applet, c.Bind, out p);
-            if (target == null || !p.CanWrite) return;
-            try { p.SetValue(target, ConvertTo(c.Value, p.PropertyType), null); }
-            catch (Exception) { c.ValidationMessage = "Invalid value."; }
+            if (!ToComponent(applet, c.Bind, c.Value)) c.ValidationMessage = "Invalid value.";
         }
 
-        /// <summary>A value the applet sets on a bound control, into the component; left as it is when it does not convert.</summary>
-        internal static void ToComponent(AppletBase applet, string bind, object value)
+        /// <summary>Writes a control's value into the bound property; false (property left as it is) when it does not convert.</summary>
+        internal static bool ToComponent(AppletBase applet, string bind, object value)
         {
             System.Reflection.PropertyInfo p;
             var target = Resolve(applet, bind, out p);
-            if (target == null || !p.CanWrite) return;
-            try { p.SetValue(target, ConvertTo(value, p.PropertyType), null); } catch (Exception) { }
+            if (target == null || !p.CanWrite) return true;
+            try { p.SetValue(target, ConvertTo(value, p.PropertyType), null); return true; } catch (Exception) { return false; }
         }
 
         internal static void ToControl(AppletBase applet, WxControl c)
