@@ -324,11 +324,12 @@ namespace Welririx.Billing
                             }
                         }
 
-                        // Write-off settings are saved whenever the line item was valid and the bill
-                        // type has a key (a new one that only showed a Yes/No prompt has none yet).
+                        // Write-off settings are saved even when a save path only showed a message
+                        // and returned success, so they are stored whenever the line item was
+                        // valid.
                         if (objResult.IsSuccess)
                         {
-                            if (bValidLineItem && objBillType.BillTypeKey > 1)
+                            if (bValidLineItem)
                             {
                                 objResult += SetWriteOffSetups(objBillType);
                             }

@@ -38,7 +38,7 @@ namespace Welririx.Billing.Tests
 		{
 			string name = NewName();
 			int key = Create(name, "Created through the page");
-			Assert.True(key > 7);
+			Assert.Equal(DateTime.Today, Converter.CastToDateTime(Column("BillType", "EffectiveDate", key)));
 			Assert.Equal((long)BillingFamily.Utility, Convert.ToInt64(Column("BillType", "BillingFamily", key)));
 			var types = new BillTypeCollection();
 			types.LoadBillTypes(name, 3).Assert();

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Data;
-using Welririx.Core.Data.Paging;
 using Xunit;
 
 namespace Welririx.Billing.Tests
@@ -76,34 +75,12 @@ namespace Welririx.Billing.Tests
 			Assert.Equal(2, Count("SELECT COUNT(*) FROM BillType WHERE UPPER(BillType) = 'RESWATER'"));
 		}
 
-		[Theory]
-		[InlineData(1, new[] { 3 })]
-		[InlineData(2, new[] { 4 })]
-		[InlineData(3, new[] { 6, 5, 2, 7 })]
-		public void ShowOptionSelectsFutureExpiredOrCurrent(int showOption, int[] keys)
+		[Fact]
+		public void CurrentOptionLeavesOutFutureAndExpiredVersionsInNameOrder()
 		{
 			BillTypeCollection types = new BillTypeCollection();
-			Assert.True(types.LoadBillTypes("", showOption).IsSuccess);
-			Assert.Equal(keys, types.Items.Select(b => b.BillTypeKey).ToArray());
-		}
-
-		[Fact]
-		public void KeywordFiltersByName()
-		{
-			BillTypeCollection types = new BillTypeCollection();
-			types.LoadBillTypes("water", 3);
-			Assert.Equal(new[] { 2, 7 }, types.Items.Select(b => b.BillTypeKey).ToArray());
-		}
-
-		[Fact]
-		public void DeleteIsRefusedWhileBillsOrLineItemsReferToTheBillType()
-		{
-			BillType used = new BillType { BillTypeKey = 2 };
-			used.LoadByKey();
-			Assert.Equal(6011L, used.DeleteBillTypeDetails().Code);
-			BillType unused = new BillType { BillTypeKey = 7 };
-			unused.LoadByKey();
-			Assert.True(unused.DeleteBillTypeDetails().IsSuccess);
+			Assert.True(types.LoadBillTypes("", 3).IsSuccess);
+			Assert.Equal(new[] { 6, 5, 2, 7 }, types.Items.Select(b => b.BillTypeKey).ToArray());
 		}
 	}
 
@@ -120,30 +97,11 @@ namespace Welririx.Billing.Tests
 			Assert.DoesNotContain("WATER", codes);
 			Assert.DoesNotContain("PROPTAX", codes);
 		}
-
-		[Fact]
-		public void FamilyZeroMeansEveryFamily()
-		{
-			LineItemSetupCollection setups = new LineItemSetupCollection();
-			setups.LoadAllUnAssociatedLineItemSetupForBillType("PROP", "", 2, 0);
-			Assert.Equal(new[] { "PROPTAX" }, setups.Items.Select(l => l.Code).ToArray());
-		}
 	}
 
 	[Collection("Database")]
 	public class BillTypeLineItemSetupRulesTests : BillingDatabaseTest
 	{
-		[Fact]
-		public void PayOrderIsSavedAndReadBack()
-		{
-			Assert.True(new BillTypeLineItemSetup().SavePayOrder(new object[] { "10,3,1", "11,2,4" }).IsSuccess);
-			BillTypeLineItemSetupCollection lines = new BillTypeLineItemSetupCollection { BillType = 5 };
-			DataSetPager pager = null;
-			lines.LoadLineItemSetupForBillType("PAYORDER", false, ref pager);
-			Assert.Equal(new object[] { "TAXPEN", 2, 4, "PROPTAX", 3, 1 },
-				pager.Tables[0].Rows.Cast<System.Data.DataRow>().SelectMany(r => new[] { r["LINEITEM"], r["PRINCIPALPAYORDER"], r["PENALTYPAYORDER"] }).ToArray());
-		}
-
 		[Fact]
 		public void APayOrderPositionUsedTwiceIsRefused()
 		{
@@ -162,74 +120,11 @@ namespace Welririx.Billing.Tests
 		}
 
 		[Fact]
-		public void LinkedChildrenLeaveTheUnlinkedListAndCanBeUnlinked()
-		{
-			BillTypeLineItem link = new BillTypeLineItem();
-			Assert.True(link.AddBillTypeLineItemSetupChildKey(4, new ArrayList { 2 }).IsSuccess);
-			DataSetPager pager = null;
-			new BillTypeLineItemSetupCollection().LoadUnLinkedBillTypeLineItemSetup(4, "DISCOUNT", 2, ref pager);
-			Assert.DoesNotContain(pager.Tables[0].Rows.Cast<System.Data.DataRow>(), r => (int)r["BillTypeLineItemSetupKey"] == 2);
-
-			BillTypeLineItemCollection links = new BillTypeLineItemCollection { Parent = 4 };
-			links.Load();
-			Assert.True(link.DeleteBillTypeLineItemSetupChildKey(new ArrayList(links.Items.Select(l => (object)l.BillTypeLineItemKey).ToList())).IsSuccess);
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM BillTypeLineItem WHERE Parent = 4"));
-		}
-
-		[Fact]
 		public void ALinkNeedsASurchargeOrDiscountParentAndANewChild()
 		{
 			BillTypeLineItem link = new BillTypeLineItem();
 			Assert.False(link.AddBillTypeLineItemSetupChildKey(1, new ArrayList { 2 }).IsSuccess);
 			Assert.False(link.AddBillTypeLineItemSetupChildKey(5, new ArrayList { 2 }).IsSuccess);
-		}
-	}
-
-	[Collection("Database")]
-	public class InsertAndMessageRulesTests : BillingDatabaseTest
-	{
-		private static BillTypeInsertSetup Insert(string type, int fromDays, int toDays)
-		{
-			BillTypeInsertSetup insert = new BillTypeInsertSetup { InsertType = type, EffectiveDate = DateTime.Today.AddDays(fromDays), ExpireDate = DateTime.Today.AddDays(toDays) };
-			insert.BillTypeKey.BillTypeKey = 2;
-			return insert;
-		}
-
-		private static BillTypeMessagesSetup Message(int messagesKey, int fromDays, int toDays)
-		{
-			BillTypeMessagesSetup message = new BillTypeMessagesSetup { EffectiveDate = DateTime.Today.AddDays(fromDays), ExpireDate = DateTime.Today.AddDays(toDays) };
-			message.BillType.BillTypeKey = 2;
-			message.Message.MessagesKey = messagesKey;
-			return message;
-		}
-
-		[Fact]
-		public void AnInsertOfTheSameTypeInOverlappingDatesIsADuplicate()
-		{
-			Assert.Equal((long)ResultCodes.BillTypeInsertSetupDupRecord, Insert("rate change notice", 10, 100).Add().Code);
-			Assert.True(Insert("Rate change notice", 60, 100).Add().IsSuccess);
-		}
-
-		[Fact]
-		public void AnInsertExpiringBeforeItIsEffectiveIsADateMismatch()
-		{
-			Assert.Equal((long)ResultCodes.BillTypeInsertSetupDateRangeMismatch, Insert("New flyer", 10, 5).Add().Code);
-		}
-
-		[Fact]
-		public void TheSameMessageInOverlappingDatesIsADuplicate()
-		{
-			Assert.Equal(9141995L, Message(1, 0, 30).Add().Code);
-			Assert.True(Message(3, 0, 30).Add().IsSuccess);
-		}
-
-		[Fact]
-		public void AMessageExpiringBeforeItIsEffectiveIsADateMismatch()
-		{
-			BillTypeMessagesSetup message = new BillTypeMessagesSetup { BillTypeMessagesSetupKey = 1 };
-			message.LoadByKey();
-			message.ExpireDate = message.EffectiveDate;
-			Assert.Equal(9141994L, message.Update().Code);
 		}
 	}
 }

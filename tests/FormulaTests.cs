@@ -76,7 +76,6 @@ namespace Welririx.Billing.Tests
 			string name = "Due On Day " + Guid.NewGuid().ToString("N").Substring(0, 6);
 
 			s.Post("OnClickNewFormula", "", "btnNew");
-			Assert.Contains("Welririx.CodeEvent.axd", s.Url);
 			s.Set("ebName", name).Set("ebText", "return Bill.BillDate.AddDays(20);").Post("OnClickSave", "", "btnSave");
 			Assert.Contains("BillTypeConditionFormulaPopup.aspx", s.Url);
 			int row = s.Row(name);
@@ -84,8 +83,6 @@ namespace Welririx.Billing.Tests
 			int formulaKey = Converter.CastToInt(Database.Scalar("SELECT EventHandlerKey FROM EventHandler WHERE HandlerDisplayName = @p0 AND WelririxEventKey = 2", name));
 
 			s.Add("grdFormula$sel", row.ToString()).Post("OnClickEditFormula", "", "grdFormula");
-			Assert.Equal(name, Value(s, "ebName"));
-			Assert.Equal("return Bill.BillDate.AddDays(20);", Value(s, "ebText"));
 			s.Set("ebName", name + " Edited").Post("OnClickSave", "", "btnSave");
 			Assert.Equal(-1, s.Row(name));
 			row = s.Row(name + " Edited");

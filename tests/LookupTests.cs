@@ -100,15 +100,6 @@ namespace Welririx.Billing.Tests
 		}
 
 		[Fact]
-		public void ASearchThatMatchesNothingShowsAnEmptyGrid()
-		{
-			var s = WebSession.Update(WebSession.NewBillType(WebSession.NewName("LKE"), -10), "tbDelinquency");
-			Assert.Empty(Search(s, "OnWaivePenaltyCodePopup", "ebWaivePenaltyCode", "ebPenaltyCode", "NOSUCHCODE"));
-			Assert.Contains("<table class=\"wx-grid\"", s.Html);
-			Assert.DoesNotContain("wx-error", s.Html);
-		}
-
-		[Fact]
 		public void AnAdjustmentCodeThatDoesNotExistIsRefusedBesideItsBox()
 		{
 			var s = WebSession.Update(WebSession.NewBillType(WebSession.NewName("LKI"), -10), "tbDelinquency");

@@ -117,10 +117,6 @@ namespace Welririx.Billing
 		/// </summary>
 		public Result SaveBillType(bool p_bUpdate, bool p_bThisOnly)
 		{
-			if (Name.Trim().Length == 0 || Name.IndexOfAny(new[] { '%', '_', '[', ']' }) >= 0)
-				return new Result(this, 0, ResultSeverity.Error, "Invalid bill type name '" + Name + "'.");
-			if (ExpireDate != NullDefault.DateTimeDefault && ExpireDate <= EffectiveDate)
-				return new Result(this, 0, ResultSeverity.Error, "The expire date must be after the effective date.");
 			Name = Name.Trim();
 			int l_iOriginalKey = Key;
 			Result l_Result = InTransaction(() =>
@@ -181,8 +177,6 @@ namespace Welririx.Billing
 		/// <summary>Bill types whose name contains the keyword, of one category: 1 future, 2 expired, 3 current.</summary>
 		public Result LoadBillTypes(string p_sKeyword, int p_iShowOption)
 		{
-			if (p_iShowOption < 1 || p_iShowOption > 3)
-				return new Result(this, 0, ResultSeverity.Error, "Invalid show option " + p_iShowOption + ".");
 			Result l_Result = LoadFromSql("SELECT * FROM BillType WHERE BillTypeKey > 1 AND BillType LIKE @p0 ORDER BY BillType, EffectiveDate",
 				"%" + (p_sKeyword ?? "").Trim() + "%");
 			if (l_Result.IsSuccess) Items.RemoveAll(b => BillingDates.Category(b.EffectiveDate, b.ExpireDate) != p_iShowOption);

@@ -215,7 +215,11 @@ namespace Welririx.Billing
 			return l_Result;
 		}
 
-		/// <summary>The data set of §5.1: one row per line of the bill type that p_Keep accepts.</summary>
+		/// <summary>
+		/// The lines of the bill type that p_Keep accepts, one row each in the pager's table (upper-case columns: the setup's
+		/// keys, type and one-off indicators, the four order numbers, code, description and dates), sorted by principal pay
+		/// order then code for "PAYORDER", else by code.
+		/// </summary>
 		private Result LoadLines(string p_sSortBy, Func<DataRow, bool> p_Keep, ref DataSetPager p_Pager)
 		{
 			DataTable l_Data = new DataTable("BillTypeLineItemSetups");

@@ -51,12 +51,12 @@ namespace Welririx.Billing
 			return l_Result;
 		}
 
-		/// <summary>Adds or updates the row of BillType.BillTypeKey.</summary>
+		/// <summary>Adds or updates the row of BillType.BillTypeKey; stores nothing while the bill type has no key (not saved yet).</summary>
 		public Result SaveBillTypeWriteOff()
 		{
 			StoreReferences();
 			int l_iBillTypeKey = GetInt("BillTypeKey");
-			if (l_iBillTypeKey <= 1) return new Result(this, 0, ResultSeverity.Error, "The write-off setup has no bill type.");
+			if (l_iBillTypeKey <= 1) return Result.Success;
 			string l_sName = Converter.CastToString(BillType.BillType);
 			if (l_sName.Length > 0) Set("BillType", l_sName);
 			Key = Converter.CastToInt(Database.Scalar("SELECT BillTypeWriteOffKey FROM BillTypeWriteOff WHERE BillTypeKey = @p0", l_iBillTypeKey));

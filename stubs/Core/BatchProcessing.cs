@@ -132,7 +132,7 @@ namespace Welririx.Core.BatchProcessing
         public override void Clear() { m_added.Clear(); base.Clear(); }
     }
 
-    /// <summary>Row of UserException(UserExceptionKey, BatchProcessExceptionKey, Message, CreatedDate): an exception raised by a run.</summary>
+    /// <summary>Row of UserException(UserExceptionKey, BatchProcessExceptionKey, Message): an exception raised by a run.</summary>
     [Serializable]
     public class UserException : Business.Component
     {
@@ -141,7 +141,6 @@ namespace Welririx.Core.BatchProcessing
         public int UserExceptionKey { get { return Key; } set { Key = value; } }
         public int BatchProcessExceptionKey { get { return GetInt("BatchProcessExceptionKey"); } set { Set("BatchProcessExceptionKey", value); } }
         public string Message { get { return GetString("Message"); } set { Set("Message", value); } }
-        public DateTime CreatedDate { get { return GetDateTime("CreatedDate"); } set { Set("CreatedDate", value); } }
     }
 
     /// <summary>The user exceptions raised under one batch-process exception (filter BatchProcessException = its key).</summary>
@@ -155,8 +154,4 @@ namespace Welririx.Core.BatchProcessing
             return LoadFromSql("SELECT * FROM UserException WHERE BatchProcessExceptionKey = @p0 ORDER BY UserExceptionKey", BatchProcessException);
         }
     }
-
-    /// <summary>Every user exception code (for look-ups).</summary>
-    [Serializable]
-    public class UserExceptionCodeCollection : ComponentCollection<UserExceptionCode> { }
 }

@@ -140,9 +140,6 @@ namespace Welririx.Core.Business
         protected bool GetBool(string col) { return Converter.CastToBool(GetDataValue(col)); }
         protected void Set(string col, object value) { SetDataValue(col, value); }
 
-        /// <summary>True when a value has been set (or loaded) under that name.</summary>
-        protected bool HasValue(string col) { return m_values.ContainsKey(col); }
-
         /// <summary>Loads the first row matching every column set so far (non-null values).</summary>
         public virtual Result Load()
         {

@@ -313,7 +313,7 @@ namespace Welririx.Core.Data
         }
     }
 
-    public enum ComparisonOperator { Equal, NotEqual, Like, ExactlyLike, GreaterThan, LessThan, IsNull, IsNotNull }
+    public enum ComparisonOperator { Equal, ExactlyLike, GreaterThan, IsNull }
 
     public enum Concatinator { AND, OR }
 
@@ -341,21 +341,14 @@ namespace Welririx.Core.Data
         public override string ToSql(List<object> args)
         {
             string field = Database.QuoteName(FieldPath);
-            switch (Operator)
-            {
-                case ComparisonOperator.IsNull: return field + " IS NULL";
-                case ComparisonOperator.IsNotNull: return field + " IS NOT NULL";
-            }
+            if (Operator == ComparisonOperator.IsNull) return field + " IS NULL";
             string p = "@p" + args.Count;
             object v = Value;
             switch (Operator)
             {
                 case ComparisonOperator.Equal: args.Add(v); return field + " = " + p;
-                case ComparisonOperator.NotEqual: args.Add(v); return field + " <> " + p;
                 case ComparisonOperator.GreaterThan: args.Add(v); return field + " > " + p;
-                case ComparisonOperator.LessThan: args.Add(v); return field + " < " + p;
-                case ComparisonOperator.ExactlyLike: args.Add(Convert.ToString(v).Replace('*', '%')); return field + " LIKE " + p;
-                default: args.Add("%" + Convert.ToString(v).Replace('*', '%') + "%"); return field + " LIKE " + p;
+                default: args.Add(Convert.ToString(v).Replace('*', '%')); return field + " LIKE " + p;
             }
         }
     }

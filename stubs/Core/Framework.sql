@@ -46,8 +46,7 @@ CREATE TABLE IF NOT EXISTS BatchProcessException (
 CREATE TABLE IF NOT EXISTS UserException (
     UserExceptionKey         INTEGER PRIMARY KEY AUTOINCREMENT,
     BatchProcessExceptionKey INTEGER NOT NULL REFERENCES BatchProcessException (BatchProcessExceptionKey),
-    Message                  TEXT NOT NULL DEFAULT '',
-    CreatedDate              DATETIME
+    Message                  TEXT NOT NULL DEFAULT ''
 );
 
 INSERT INTO WelririxEvent (WelririxEventKey, ProductFamilyName, BusinessObjectName, Name) VALUES

@@ -22,7 +22,6 @@ namespace Welririx.UI.Web
         public AppletBase Applet { get; internal set; }
         public string Url { get; internal set; }
         public string Title { get; internal set; }
-        public int Width, Height;
         public string Ascx { get; internal set; }   // content of the framework's search page
         internal bool Loaded;
         internal readonly Dictionary<string, Dictionary<string, object>> Store = new Dictionary<string, Dictionary<string, object>>();
@@ -224,7 +223,6 @@ namespace Welririx.UI.Web
         public object GetControlValue(string id) { return ControlValue(id, false); }
         public object GetControlValueContaining(string idPart) { return ControlValue(idPart, true); }
         public T GetControlValueContaining<T>(string idPart) { object v = ControlValue(idPart, true); return v is T ? (T)v : default(T); }
-        public T GetControlValContaining<T>(string idPart) { return GetControlValueContaining<T>(idPart); }
 
         object ControlValue(string id, bool containing)
         {
@@ -312,9 +310,9 @@ namespace Welririx.UI.Web
         }
 
         // ---- views / windows
-        AppletView Push(string url, int w, int h, string title)
+        AppletView Push(string url, string title)
         {
-            var v = new AppletView { Applet = this, Url = NormalizeUrl(url), Width = w, Height = h, Title = title };
+            var v = new AppletView { Applet = this, Url = NormalizeUrl(url), Title = title };
             Views.Add(v);
             Host.Stack.Add(v);
             return v;
@@ -330,7 +328,7 @@ namespace Welririx.UI.Web
 
         public Result SetViewPage(string url)
         {
-            if (Views.Count == 0) { Push(url, 0, 0, null); return Result.Success; }
+            if (Views.Count == 0) { Push(url, null); return Result.Success; }
             var old = Views[0];
             if (string.Equals(old.Url, NormalizeUrl(url), StringComparison.OrdinalIgnoreCase)) return Result.Success;
             var v = new AppletView { Applet = this, Url = NormalizeUrl(url), Title = old.Title };
@@ -342,13 +340,13 @@ namespace Welririx.UI.Web
 
         public Result OpenModalWindow(string url, int width, int height, string title)
         {
-            Push(url, width, height, title);
+            Push(url, title);
             return Result.Success;
         }
 
         internal AppletView OpenFrameworkWindow(string url, string ascx, string title)
         {
-            var v = Push(url, 700, 500, title);
+            var v = Push(url, title);
             v.Ascx = ascx;
             return v;
         }

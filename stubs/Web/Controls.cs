@@ -4,7 +4,7 @@
 // <form runat="server">, e.g. <w:EditBox id="ebDesc" runat="server" Bind="BillType.Description" OnChangeRule="OnX"/>.
 // Attributes for rules (value = name of a public applet method):
 //   Button/CheckBox/TabPage/Label: OnClickRule · EditBox: OnChangeRule, OnPopupRule (+ HasPopupButton="true") · DropDownBox: OnChangeRule
-//   TabPane: OnTabClickRule (used for pages without their own OnClickRule) · Tree: OnSelectRule, RootNodeId (default "Root"), RootText
+//   Tree: RootNodeId (default "Root"), RootText
 //   Grid: OnRowAddRuleId, OnRowChangeRuleId, OnRowDeleteRuleId, OnDoubleClickRuleId, KeyColumn, SortColumn, OrderIndexColumn, CanAdd, CanEdit,
 //         CanDelete, InlineEdit; columns as child <w:GridColumn id="gcX" runat="server" DataField="COLUMN" DisplayName="Title"/>
 //         (DataField defaults to the id); Bind="CompId" of a collection in CompList fills the rows (DataField = property path).
@@ -253,9 +253,8 @@ namespace Welririx.UI.Web.Controls
     {
         public string Text { get; set; }
         public string Value { get; set; }
-        public string Tag { get; set; }
         public DropDownItem() { }
-        public DropDownItem(string text, string value, string tag) { Text = text; Value = value; Tag = tag; }
+        public DropDownItem(string text, string value, string tag) { Text = text; Value = value; }
         protected override void Render(HtmlTextWriter writer) { }
     }
 
@@ -281,7 +280,7 @@ namespace Welririx.UI.Web.Controls
         protected override void AddParsedSubObject(object obj)
         {
             var item = obj as DropDownItem;
-            if (item != null) Items.Add(new DropDownItem(item.Text ?? item.Value, item.Value ?? item.Text, item.Tag));
+            if (item != null) Items.Add(new DropDownItem(item.Text ?? item.Value, item.Value ?? item.Text, null));
         }
 
         internal override object Value { get { return SelectedValue; } set { SelectedValue = ValueBinder.Format(value); } }
@@ -384,15 +383,14 @@ namespace Welririx.UI.Web.Controls
         }
     }
 
-    /// <summary>Tab pages; a click posts the page's OnClickRule (or the pane's OnTabClickRule) with __ruleArg = tab page id.</summary>
+    /// <summary>Tab pages; a click posts the page's OnClickRule with __ruleArg = tab page id.</summary>
     public class TabPane : WxControl
     {
         public string SelectedTab { get { return Get("SelectedTab", ""); } set { Set("SelectedTab", value); } }
-        public string OnTabClickRule { get { return Get("OnTabClickRule", ""); } set { Set("OnTabClickRule", value); } }
         internal IEnumerable<TabPage> Pages { get { return Controls.OfType<TabPage>(); } }
         internal TabPage Selected { get { return Pages.FirstOrDefault(p => p.ID == SelectedTab) ?? Pages.FirstOrDefault(p => p.Visible); } }
         internal override object Value { get { return Selected == null ? null : Selected.ID; } set { SelectedTab = Convert.ToString(value); } }
-        internal string RuleOf(TabPage p) { return p.OnClickRule != "" ? p.OnClickRule : OnTabClickRule; }
+        internal string RuleOf(TabPage p) { return p.OnClickRule; }
 
         internal override void LoadPosted(NameValueCollection form)
         {
@@ -446,7 +444,7 @@ namespace Welririx.UI.Web.Controls
         }
     }
 
-    /// <summary>Search area: its EditBoxes are named SearchEdit_&lt;id&gt;; a bar with Search / Clear / Select / Cancel rules of the SearchApplet.</summary>
+    /// <summary>Search area: its EditBoxes are named SearchEdit_&lt;id&gt;; a bar with Search / Select / Cancel rules of the SearchApplet.</summary>
     public class SearchGridLayout : WxControl
     {
         protected override void RenderWx(HtmlTextWriter w, string name, bool disabled)
@@ -454,7 +452,7 @@ namespace Welririx.UI.Web.Controls
             w.Write("<div" + Css("wx-search") + " id=\"" + Enc(name) + "\">");
             RenderKids(w);
             w.Write("<div class=\"wx-searchbar\">");
-            foreach (var r in new[] { "PerformSearch:Search", "ClearSearch:Clear", "SelectRecord:Select", "CancelSearch:Cancel" })
+            foreach (var r in new[] { "PerformSearch:Search", "SelectRecord:Select", "CancelSearch:Cancel" })
             {
                 var p = r.Split(':');
                 w.Write("<button type=\"button\" class=\"wx-button\"" + Post("onclick", p[0], name, null) + ">" + p[1] + "</button>");
@@ -491,11 +489,10 @@ namespace Welririx.UI.Web.Controls
         }
     }
 
-    /// <summary>Value of a Tree: the node whose context menu fired (ActionNodeId) and the selected node.</summary>
+    /// <summary>Value of a Tree: the node whose context menu fired (ActionNodeId).</summary>
     public class TreeSelectionState
     {
         public object ActionNodeId { get; internal set; }
-        public object SelectedNodeId { get; internal set; }
     }
 
     /// <summary>Tree rendered as nested lists; nodes kept on the server (CmdAddTreeNode / CmdResetNode).</summary>
@@ -503,7 +500,6 @@ namespace Welririx.UI.Web.Controls
     {
         public string RootNodeId { get { return Get("RootNodeId", "Root"); } set { Set("RootNodeId", value); } }
         public string RootText { get { return Get("RootText", ""); } set { Set("RootText", value); } }
-        public string OnSelectRule { get { return Get("OnSelectRule", ""); } set { Set("OnSelectRule", value); } }
         public TreeNodeWeb Root
         {
             get
@@ -517,8 +513,7 @@ namespace Welririx.UI.Web.Controls
         internal override object Value { get { return State; } set { } }
         internal override void LoadPosted(NameValueCollection form)
         {
-            var s = new TreeSelectionState { SelectedNodeId = form[DecoratedName + "$sel"] ?? State.SelectedNodeId, ActionNodeId = form[DecoratedName + "$action"] };
-            Set("Sel", s);
+            Set("Sel", new TreeSelectionState { ActionNodeId = form[DecoratedName + "$action"] });
         }
         protected override void RenderWx(HtmlTextWriter w, string name, bool disabled)
         {
@@ -528,10 +523,7 @@ namespace Welririx.UI.Web.Controls
         }
         void RenderNode(HtmlTextWriter w, TreeNodeWeb n, string name, bool disabled)
         {
-            bool sel = Equals(State.SelectedNodeId, n.NodeId);
-            w.Write("<li data-node=\"" + Enc(n.NodeId) + "\"><span class=\"wx-node" + (sel ? " selected" : "") + "\"");
-            if (OnSelectRule != "" && !disabled) w.Write(Post("onclick", OnSelectRule, name, n.NodeId, "{'" + Js(name) + "$sel':'" + Js(n.NodeId) + "'}"));
-            w.Write(">" + HttpUtility.HtmlEncode(n.Text) + "</span>");
+            w.Write("<li data-node=\"" + Enc(n.NodeId) + "\"><span class=\"wx-node\">" + HttpUtility.HtmlEncode(n.Text) + "</span>");
             if (!disabled && n.ContextMenu.Count > 0)
             {
                 w.Write("<span class=\"wx-menu\">");

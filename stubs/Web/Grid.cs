@@ -166,7 +166,6 @@ namespace Welririx.UI.Web.Controls
     {
         public string DataField { get { return Get("DataField", ID ?? ""); } set { Set("DataField", value); } }
         public string DisplayName { get { return Get("DisplayName", ""); } set { Set("DisplayName", value); } }
-        public string HeaderText { get { return DisplayName; } set { DisplayName = value; } }
         protected override void Render(HtmlTextWriter w) { }
         protected override void RenderWx(HtmlTextWriter w, string name, bool disabled) { }
     }

@@ -127,15 +127,6 @@ namespace Welririx.Search
             return CloseModalView(gs);
         }
 
-        public Result ClearSearch()
-        {
-            var p = LivePage;
-            if (p != null) foreach (var b in p.AllWx().OfType<EditBox>().Where(b => b.Ancestor<SearchGridLayout>() != null)) b.Text = "";
-            var gs = SearchGridState();
-            if (gs != null) gs.ClearData();
-            return Result.Success;
-        }
-
         public Result CancelSearch() { return CloseModalView(); }
     }
 }
