@@ -21,7 +21,7 @@
 </w:GroupArea>
 <w:GroupArea id="gaEarlyPaymentDiscount" runat="server" Title="Early Payment Discount / Deferred Penalty">
 	<label>Type <w:DropDownBox id="ddDiscountPenaltyType" runat="server" Bind="BillType.DiscountPenaltyType" OnChangeRule="OnSelectDiscountPenaltyType">
-		<w:DropDownItem runat="server" Text="" Value="0"/><w:DropDownItem runat="server" Text="Cash" Value="1"/>
+		<w:DropDownItem runat="server" Text="Cash" Value="0"/>
 		<w:DropDownItem runat="server" Text="Penalty" Value="2"/><w:DropDownItem runat="server" Text="Discount" Value="3"/>
 		<w:DropDownItem runat="server" Text="Deferred" Value="4"/><w:DropDownItem runat="server" Text="Posted" Value="5"/>
 	</w:DropDownBox></label>

@@ -21,6 +21,4 @@
 	</w:Grid>
 	<w:UserControlContainer id="uccButtons" runat="server"/>
 </w:GroupArea>
-<w:GroupArea id="gaSurchargeDiscounts" runat="server">
-	<w:UserControlContainer id="uccSurchargeDiscounts" runat="server"/>
-</w:GroupArea>
+<w:UserControlContainer id="uccSurchargeDiscounts" runat="server"/>

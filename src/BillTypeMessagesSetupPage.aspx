@@ -3,7 +3,7 @@
 <html><head><title>Billing Messages</title></head>
 <body><form id="Form1" runat="server">
 <w:GroupArea id="gaBillTypeMessagesSetup" runat="server" Title="Bill Message">
-	<label>Message Code <w:EditBox id="ebMessageCode" runat="server" ReadOnly="true" Bind="BillTypeMessagesSetup.Message.Code"/></label><br/>
+	<label>Message Code <w:EditBox id="ebMessageCode" runat="server" ReadOnly="true" Bind="BillTypeMessagesSetup.MessageCode"/></label><br/>
 	<label>Message <w:EditBox id="ebMessageText" runat="server" ReadOnly="true" Required="true" OnPopupRule="OnMessageSearchPopup" HasPopupButton="true"/></label><br/>
 	<label>Effective Date <w:EditBox id="ebEffectiveDate" runat="server" DataType="Date" Bind="BillTypeMessagesSetup.EffectiveDate"/></label><br/>
 	<label>Expire Date <w:EditBox id="ebExpireDate" runat="server" DataType="Date" Bind="BillTypeMessagesSetup.ExpireDate"/></label><br/>

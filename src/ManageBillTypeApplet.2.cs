@@ -342,9 +342,10 @@ namespace Welririx.Billing
               IBillType l_objBillType = CompList.GetByID("BillType") as IBillType;
               if (l_objBillType != null)
               {
-                // The shared BillType component is cleared so values from a previously viewed bill
-                // type do not carry into the new one.
+                // The shared BillType and write-off components are cleared so values from a
+                // previously viewed bill type do not carry into the new one.
                 l_Result += l_objBillType.Clear();
+                l_Result += ((IBillTypeWriteOff)CompList.GetByID(m_BILL_TYPE_WRITEOFF)).Clear();
                 l_objBillType.BillingFamily = l_BillingFamily;
                 if (l_Result.IsSuccess)
                 {

@@ -881,6 +881,7 @@ namespace Welririx.Billing
                     l_result += LoadSurchargeAndDiscountRecordsOnly(l_mode);
                 }
             }
+            if (Equals(GetStateValue("ViewOnly"), true)) l_result += FindChildControl(Page);
             return l_result;
         }
 

@@ -122,7 +122,8 @@ namespace Welririx.Billing
 			//Create a collection of oneofftypeindicator options based on the user's selection
 			IList <LineItemSetupOneOffOption > ooList = new List<LineItemSetupOneOffOption>();
 			// Penalties accept only line items whose one-off indicator is False. Discounts accept
-			// True or None. Any other type leaves the list empty, so no line item qualifies.
+			// True or None. Deferred accepts Normal, and Posted None or Recoverable, as the save
+			// check does.
 			if (objBillType.DiscountPenaltyType == DiscountPenaltyType.Penalty)
 			{
 				ooList.Add(LineItemSetupOneOffOption.False);
@@ -132,6 +133,15 @@ namespace Welririx.Billing
 			{
 				ooList.Add(LineItemSetupOneOffOption.True);
 				ooList.Add(LineItemSetupOneOffOption.None);
+			}
+			else if (objBillType.DiscountPenaltyType == DiscountPenaltyType.Deferred)
+			{
+				ooList.Add(LineItemSetupOneOffOption.Normal);
+			}
+			else if (objBillType.DiscountPenaltyType == DiscountPenaltyType.Posted)
+			{
+				ooList.Add(LineItemSetupOneOffOption.None);
+				ooList.Add(LineItemSetupOneOffOption.Recoverable);
 			}
 
 			if (result.IsSuccess)

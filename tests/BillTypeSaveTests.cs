@@ -76,6 +76,9 @@ namespace Welririx.Billing.Tests
 			Assert.Equal("Quarterly bill", Column("BillType", "Comments", key));
 			Assert.Equal(3.5m, Convert.ToDecimal(Column("BillTypeWriteOff", "DropBalanceTo", key)));
 			Assert.Equal("Small", Column("BillTypeWriteOff", "AdjustmentReason", key));
+
+			s.Add("trBillType$action", ((int)BillingFamily.Utility).ToString()).Post("OnClickBillTypesContextMenu", "Create Bill Type Setup", "trBillType");
+			Assert.Equal("", s.Tab("tbDelinquency").Fields[s.Name("ebAdjustmentReason")][0]);
 		}
 
 		[Theory]
@@ -93,6 +96,14 @@ namespace Welririx.Billing.Tests
 			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
 			Assert.Contains("<span class=\"validation\" data-for=\"" + s.Name(box) + "\">" + message + "</span>", s.Html);
 			Assert.Equal("Created", Column("BillType", "Description", key));
+		}
+
+		[Fact]
+		public void AMistakeOnATabNotShownIsShownAtTheTop()
+		{
+			var s = Menu("Update Bill Type Setup", Create(NewName()));
+			s.Set("ebExpireDate", DateTime.Today.ToString("yyyy-MM-dd")).Tab("tbComments").Post("OnClickSaveBillType", "", "btnSave");
+			Assert.Contains("<div class=\"validation\">The effective date and the expire date cannot be the same.</div>", s.Html);
 		}
 
 		[Fact]
@@ -118,13 +129,16 @@ namespace Welririx.Billing.Tests
 		[Fact]
 		public void ViewOpensReadOnlyAndCloseSavesNothing()
 		{
-			int key = Create(NewName());
-			var s = Menu("View Bill Type Setup", key);
+			var s = Menu("View Bill Type Setup", 2);
 			Assert.Contains("id=\"btnSave\" disabled", s.Html);
 			Assert.Contains("name=\"ebDesc\" id=\"ebDesc\" disabled", s.Html);
 			Assert.Contains("name=\"tbBill_c_ebEffectiveDate\" id=\"tbBill_c_ebEffectiveDate\" disabled", s.Html);
 			s.Tab("tbDelinquency");
 			Assert.Contains("name=\"tbDelinquency_c_ebMaxAmount\" id=\"tbDelinquency_c_ebMaxAmount\" disabled", s.Html);
+			s.Tab("tbLineItems").Set("ddDisplayMode", "0").Post("OnSelectDisplayMode", "", "ddDisplayMode");
+			Assert.Contains("_btnLineItemSetupLink\" disabled", s.Html);
+			foreach (string tab in new[] { "tbInserts", "tbMessages" }) Assert.DoesNotMatch(">(Add|Edit|Delete)</button>", s.Tab(tab).Html);
+			int key = Create(NewName());
 			s = Menu("Update Bill Type Setup", key);
 			Assert.DoesNotContain("id=\"btnSave\" disabled", s.Html);
 			s.Set("ebDesc", "Closed").Post("OnCloseBillType", "", "btnClose");

@@ -115,22 +115,26 @@ namespace Welririx.Billing.Tests
 		public void EarlyPaymentTypeLineItemVarianceAndDaysFormulaAreSavedWithTheBillType()
 		{
 			int key = NewBillType();
-			Database.Execute("INSERT INTO BillTypeLineItemSetup (BillTypeKey, LineItemSetupKey, IsDiscount) VALUES (@p0, 10, 'N')", key);
+			Database.Execute("INSERT INTO BillTypeLineItemSetup (BillTypeKey, LineItemSetupKey, IsDiscount) VALUES (@p0, 10, 'N'), (@p0, 11, 'N')", key);
 			var s = WebSession.Update(key);
 
-			s.Set("ddDiscountPenaltyType", "1").Post("OnSelectDiscountPenaltyType", "", "ddDiscountPenaltyType");
+			s.Set("ddDiscountPenaltyType", "0").Post("OnSelectDiscountPenaltyType", "", "ddDiscountPenaltyType");
 			Assert.DoesNotContain("ddbDiscountPenalty", s.Html);
 			s.Set("ddDiscountPenaltyType", "3").Post("OnSelectDiscountPenaltyType", "", "ddDiscountPenaltyType");
 			Assert.Matches("<option value=\"10\"[^>]*>EARLYDISC</option>", s.Html);
-			s.Set("ddbDiscountPenalty", "10").Post("OnDiscountPenaltySelected", "", "ddbDiscountPenalty");
+			s.Set("ddDiscountPenaltyType", "5").Post("OnSelectDiscountPenaltyType", "", "ddDiscountPenaltyType");
+			Assert.Matches("<option value=\"11\"[^>]*>DEFPEN</option>", s.Html);
+			s.Set("ddDiscountPenaltyType", "4").Post("OnSelectDiscountPenaltyType", "", "ddDiscountPenaltyType");
+			Assert.DoesNotContain(">EARLYDISC<", s.Html);
+			s.Set("ddbDiscountPenalty", "11").Post("OnDiscountPenaltySelected", "", "ddbDiscountPenalty");
 			s.Set("ebEarlyPaymentDiscountVariance", "1.5").Post("OnEarlyPaymentDiscountDateFormula", "", "ebEarlyPaymentDiscountDate");
 			s.Add("grdFormula$sel", s.Row("Discount Within 10 Days").ToString()).Post("OnNavigationSelect", "", "btnSelect");
 			Assert.Equal("Discount Within 10 Days", Value(s, "ebEarlyPaymentDiscountFormula"));
 			Save(s);
 
 			Assert.DoesNotContain("UpdateBillTypeInformation.aspx", s.Url);
-			Assert.Equal(3, Converter.CastToInt(Column("DiscountPenaltyType", key)));
-			Assert.Equal(10, Converter.CastToInt(Column("DiscountPenaltyLineItemSetupKey", key)));
+			Assert.Equal(4, Converter.CastToInt(Column("DiscountPenaltyType", key)));
+			Assert.Equal(11, Converter.CastToInt(Column("DiscountPenaltyLineItemSetupKey", key)));
 			Assert.Equal(1.5m, Converter.CastToDecimal(Column("DiscountPenaltyVariance", key)));
 			Assert.Equal(107, Converter.CastToInt(Column("DiscountPenaltyDaysFormulaKey", key)));
 		}

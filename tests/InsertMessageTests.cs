@@ -98,6 +98,7 @@ namespace Welririx.Billing.Tests
 			s.Post("OnAddBillTypeMessage", "", "grdBillTypeMessages");
 			PickNewMessage(s, "M" + m_Id);
 			Assert.Contains("value=\"Text M" + m_Id + "\"", s.Html);
+			Assert.Matches("name=\"ebMessageCode\"[^>]*value=\"M" + m_Id + "\"", s.Html);
 			s.Post("OnBillTypeMessagesConditionFormulaPopup", "", "ebFormula");
 			s.Add("grdFormula$sel", Row(s, "Print When Past Due").Groups[1].Value).Post("OnNavigationSelect", "", "btnSelect");
 			s.Set("ebEffectiveDate", "2025-01-01").Set("ebPrintOrder", "3").Post("OnSaveBillTypeMessagesSetup", "", "btnSave");

@@ -87,6 +87,7 @@ namespace Welririx.Billing.Tests
 			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);
 			Assert.Contains(">" + a.Code + "<", Grid(s, "gdBillLineItems"));
 			Assert.Contains(">" + b.Code + "<", Grid(s, "gdBillLineItems"));
+			Assert.Contains(">NON_EXPIRED_LINE_ITEM</option>", s.Html);
 			Assert.Equal(2, Converter.CastToInt(Database.Scalar("SELECT COUNT(*) FROM BillTypeLineItemSetup WHERE BillTypeKey = @p0", billType)));
 		}
 

@@ -50,11 +50,11 @@ namespace Welririx.Billing
 		DiscountPenalty = 5
 	}
 
-	/// <summary>Early payment discount or deferred penalty of a bill type.</summary>
+	/// <summary>Early payment discount or deferred penalty of a bill type; Cash is the "none" choice.</summary>
 	public enum DiscountPenaltyType
 	{
 		None = 0,
-		Cash = 1,
+		Cash = 0,
 		Penalty = 2,
 		Discount = 3,
 		Deferred = 4,

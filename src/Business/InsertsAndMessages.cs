@@ -81,8 +81,13 @@ namespace Welririx.Billing
 		public DateTime EffectiveDate { get { return GetDate("EffectiveDate"); } set { SetDate("EffectiveDate", value); } }
 		public DateTime ExpireDate { get { return GetDate("ExpireDate"); } set { SetDate("ExpireDate", value); } }
 		public int PrintOrder { get { return GetInt("PrintOrder"); } set { Set("PrintOrder", value); } }
-		/// <summary>Code, text and formula name (for the messages grid).</summary>
-		public string MessageCode { get { return Message.Code; } }
+		/// <summary>Code of the message whose key Message holds (a lookup pick sets only the key).</summary>
+		public string MessageCode
+		{
+			get { Messages l_Picked = new Messages { User = User, MessagesKey = Message.MessagesKey }; l_Picked.LoadByKey(); return l_Picked.Code; }
+		}
+
+		/// <summary>Text and formula name (for the messages grid).</summary>
 		public string MessageText { get { return Message.Text; } }
 		public string FormulaName { get { return ConditionFormula.HandlerDisplayName; } }
 

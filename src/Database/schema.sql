@@ -27,7 +27,7 @@ CREATE TABLE LineItemSetup (
 );
 
 -- BillingFamily: 0 none, 1 CDR, 2 Sundry, 3 Tax, 4 Utility, 5 OneTime, 6 TransOut.
--- DiscountPenaltyType: 0 None, 1 Cash, 2 Penalty, 3 Discount, 4 Deferred, 5 Posted.
+-- DiscountPenaltyType: 0 None (Cash), 2 Penalty, 3 Discount, 4 Deferred, 5 Posted.
 -- PaymentApplicationRule and ReadingsTracked: the enum values (see those tables below).
 CREATE TABLE BillType (
     BillTypeKey                     INTEGER PRIMARY KEY AUTOINCREMENT,

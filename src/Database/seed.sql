@@ -63,7 +63,7 @@ INSERT INTO BillType (BillTypeKey, BillType, Description, BillingFamily, Effecti
     (5, 'PROPERTY', 'Property tax', 3, datetime('now', 'localtime', 'start of day', '-2 years'), NULL, 60, 30,
         NULL, NULL, NULL, 4, 0, 0, 16, 0, 1, 0, NULL, 1, 0, 4, ''),
     (6, 'PERMITS', 'Permits and licences', 2, datetime('now', 'localtime', 'start of day', '-1 years'), NULL, 15, 0,
-        NULL, NULL, NULL, 1, 0, 0, 1, 1, 1, 0, NULL, 3, 0, 1, ''),
+        NULL, NULL, NULL, 1, 0, 0, 1, 0, 1, 0, NULL, 3, 0, 1, ''),
     (7, 'STORMWATER', 'Storm water fee', 4, datetime('now', 'localtime', 'start of day', '-6 months'), NULL, 30, 0,
         NULL, NULL, NULL, 1, 0, 0, 1, 0, 1, 0, NULL, 0, 0, 1, '');
 

@@ -28,6 +28,8 @@ namespace Welririx.UI.Web
         internal readonly List<KeyValuePair<string, string>> Containers = new List<KeyValuePair<string, string>>();
         internal readonly List<Command> Pending = new List<Command>();
         internal readonly List<CmdShowMessageBox> MessageBoxes = new List<CmdShowMessageBox>();
+        /// <summary>Close handlers of child applets, run at this window's next request (when its controls are live).</summary>
+        internal readonly List<Func<Result>> Deferred = new List<Func<Result>>();
         public string Href { get { return Url + (Url.Contains("?") ? "&" : "?") + "applet=" + Applet.Id; } }
 
         internal void SetContainer(string containerName, string ascx)
@@ -381,7 +383,14 @@ namespace Welririx.UI.Web
             foreach (var v in Views) Host.Stack.Remove(v);
             Views.Clear();
             Host.Unregister(this);
-            return CloseDelegate != null ? CloseDelegate(args) : Result.Success;
+            if (CloseDelegate == null) return Result.Success;
+            // The opener's handler runs where the opener's controls are live: now when its page is
+            // this request's, else at the next request of its window (the page shown next).
+            var opener = ParentApplet != null ? ParentApplet.TopView : null;
+            if (opener == null || ParentApplet.LivePage != null) return CloseDelegate(args);
+            var close = CloseDelegate;
+            opener.Deferred.Add(() => close(args));
+            return Result.Success;
         }
 
         Result FillContainer<T>(string containerId, string innerId, string ascx) where T : WxControl

@@ -62,6 +62,15 @@ namespace Welririx.UI.Web.Controls
 
         internal bool EffectivelyEnabled { get { for (Control c = this; c != null; c = c.Parent) { var w = c as WebControl; if (w != null && !w.Enabled) return false; } return true; } }
         internal bool IsLive { get { return Visible && EffectivelyEnabled; } }
+        /// <summary>Visible and on the selected page of each tab pane around it.</summary>
+        internal bool Shown
+        {
+            get
+            {
+                for (Control c = this; c != null; c = c.Parent) { var pane = c.Parent as TabPane; if (pane != null && pane.Selected != c) return false; }
+                return Visible;
+            }
+        }
 
         // ---- value seen by GetControlValue / SetControlValue / Bind
         internal virtual object Value { get { return null; } set { } }

@@ -14,7 +14,8 @@ namespace Welririx.UI.Web.Controls
 {
     /// <summary>
     /// Page driven by an applet. URL: page.aspx?applet=&lt;id&gt; (the applet lives in the ASP.NET session).
-    /// Request cycle: restore the applet's server-kept control state and loaded user controls; on a POST read the posted
+    /// Request cycle: restore the applet's server-kept control state and loaded user controls; run the close handlers of
+    /// child applets that closed since (queued on the view); on a POST read the posted
     /// values, copy Bind="CompId.Property" controls into the components, run the rule named by the field __rule
     /// (a public applet method; __ruleArg = its argument(s), __source = decorated name of the raising control);
     /// on the first render of the view run InitialLoad(); if another window is then on top, redirect to it; else apply
@@ -63,6 +64,9 @@ namespace Welririx.UI.Web.Controls
             foreach (var c in AllWx()) { Dictionary<string, object> bag; if (View.Store.TryGetValue(c.DecoratedName, out bag)) c.LoadBag(bag); }
             try
             {
+                var deferred = View.Deferred.ToList();
+                View.Deferred.Clear();
+                foreach (var run in deferred) Report(run());
                 if (Request.HttpMethod == "POST") Postback();
                 if (!View.Loaded)
                 {
@@ -383,7 +387,7 @@ namespace Welririx.UI.Web.Controls
         internal override void Apply(Page page) { page.errors.Add(text); }
     }
 
-    /// <summary>Validation message shown beside a control (id raw or decorated).</summary>
+    /// <summary>Validation message shown beside a control (id raw or decorated); at the top of the page when the control is not shown.</summary>
     public class CmdSetValidationMsg : Command
     {
         readonly string id, message;
@@ -391,7 +395,7 @@ namespace Welririx.UI.Web.Controls
         internal override void Apply(Page page)
         {
             var c = Find<WxControl>(page, id);
-            if (c != null && c.Visible) c.ValidationMessage = message; else page.strayValidation.Add(message);
+            if (c != null && c.Shown) c.ValidationMessage = message; else page.strayValidation.Add(message);
         }
     }
 
