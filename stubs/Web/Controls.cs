@@ -399,7 +399,6 @@ namespace Welririx.UI.Web.Controls
         internal IEnumerable<TabPage> Pages { get { return Controls.OfType<TabPage>(); } }
         internal TabPage Selected { get { return Pages.FirstOrDefault(p => p.ID == SelectedTab) ?? Pages.FirstOrDefault(p => p.Visible); } }
         internal override object Value { get { return Selected == null ? null : Selected.ID; } set { SelectedTab = Convert.ToString(value); } }
-        internal string RuleOf(TabPage p) { return p.OnClickRule; }
 
         internal override void LoadPosted(NameValueCollection form)
         {
@@ -419,11 +418,11 @@ namespace Welririx.UI.Web.Controls
         internal void Activate(Page page, bool always)
         {
             var sel = Selected;
-            if (sel == null || RuleOf(sel) == "") return;
+            if (sel == null || sel.OnClickRule == "") return;
             if (!always && sel.Controls.OfType<Control>().Any(c => !(c is LiteralControl))) return;
             SelectedTab = sel.ID;
             page.Applet.VContext.SourceID = DecoratedName;
-            page.RunRule(RuleOf(sel), new object[] { sel.ID });
+            page.RunRule(sel.OnClickRule, new object[] { sel.ID });
         }
 
         protected override void RenderWx(HtmlTextWriter w, string name, bool disabled)
@@ -432,7 +431,7 @@ namespace Welririx.UI.Web.Controls
             w.Write("<div" + Css("wx-tabs") + " id=\"" + Enc(name) + "\"><div class=\"wx-tabbar\">");
             foreach (var p in Pages.Where(p => p.Visible))
             {
-                string rule = RuleOf(p) == "" ? "__tab" : RuleOf(p);
+                string rule = p.OnClickRule == "" ? "__tab" : p.OnClickRule;
                 w.Write("<button type=\"button\" class=\"wx-tab" + (p == sel ? " selected" : "") + "\"" + Dis(disabled && p != sel)
                         + Post("onclick", rule, name, p.ID, "{'" + Js(name) + "$tab':'" + Js(p.ID) + "'}") + ">" + HttpUtility.HtmlEncode(p.Title != "" ? p.Title : p.ID) + "</button>");
             }
