@@ -104,6 +104,15 @@ namespace Welririx.Billing.Tests
 			var s = Menu("Update Bill Type Setup", Create(NewName()));
 			s.Set("ebExpireDate", DateTime.Today.ToString("yyyy-MM-dd")).Tab("tbComments").Post("OnClickSaveBillType", "", "btnSave");
 			Assert.Contains("<div class=\"validation\">The effective date and the expire date cannot be the same.</div>", s.Html);
+
+			string name = NewName();
+			s = Menu("Create Bill Type Setup", (int)BillingFamily.Utility);
+			s.Set("ebBillType", name).Set("ebDesc", "No date").Tab("tbComments").Post("OnClickSaveBillType", "", "btnSave");
+			Assert.Contains("<div class=\"validation\">A value is required.</div>", s.Html);
+			Assert.Equal(0, Key(name));
+			s.Tab("tbBill").Post("OnClickSaveBillType", "", "btnSave");
+			Assert.Contains("<span class=\"validation\" data-for=\"", s.Html);
+			Assert.DoesNotContain("<div class=\"validation\">", s.Html);
 		}
 
 		[Fact]

@@ -297,7 +297,7 @@ namespace Welririx.UI.Web
             return null;
         }
 
-        /// <summary>Checks the live edit boxes (Required, DataType); failures get a validation message beside the control.</summary>
+        /// <summary>Checks the live edit boxes (Required, DataType); failures get a validation message beside the control, at the top of the page when it is not shown.</summary>
         public bool ValidatePageControls()
         {
             var p = LivePage;
@@ -306,7 +306,7 @@ namespace Welririx.UI.Web
             foreach (var c in p.AllWx().OfType<EditBox>())
             {
                 string msg = c.Validate();
-                if (msg != null) { ok = false; c.ValidationMessage = msg; }
+                if (msg != null) { ok = false; if (c.Shown) c.ValidationMessage = msg; else p.strayValidation.Add(msg); }
             }
             return ok;
         }
