@@ -306,7 +306,7 @@ namespace Welririx.UI.Web
             foreach (var c in p.AllWx().OfType<EditBox>())
             {
                 string msg = c.Validate();
-                if (msg != null) { ok = false; if (c.Shown) c.ValidationMessage = msg; else p.strayValidation.Add(msg); }
+                if (msg != null) { ok = false; p.SetValidation(c, msg); }
             }
             return ok;
         }

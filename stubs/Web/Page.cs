@@ -178,7 +178,10 @@ namespace Welririx.UI.Web.Controls
             return sb.ToString();
         }
 
-        internal readonly List<string> strayValidation = new List<string>();
+        readonly List<string> strayValidation = new List<string>();
+
+        /// <summary>Shows a validation message beside the control, at the top of the page when it is not shown.</summary>
+        internal void SetValidation(WxControl c, string message) { if (c != null && c.Shown) c.ValidationMessage = message; else strayValidation.Add(message); }
 
         // ---- control tree helpers
         internal IEnumerable<WxControl> AllWx() { return Walk(this).OfType<WxControl>(); }
@@ -394,8 +397,7 @@ namespace Welririx.UI.Web.Controls
         public CmdSetValidationMsg(string controlId, string message) { id = controlId; this.message = message; }
         internal override void Apply(Page page)
         {
-            var c = Find<WxControl>(page, id);
-            if (c != null && c.Shown) c.ValidationMessage = message; else page.strayValidation.Add(message);
+            page.SetValidation(Find<WxControl>(page, id), message);
         }
     }
 
