@@ -164,7 +164,7 @@ namespace Welririx.Billing
                     {
                         if (!(this.CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeInsertSetup_Modify)))
                         {
-                            lobjResult += EnableDisableNavigationButton("nbBillTypeInsertSetup", "btnSave", false);
+                            lobjResult += EnableDisableNavigationButton("nbBillTypeInsertSetup", "btnSave", true);
                         }
                     }
                 }
@@ -175,7 +175,7 @@ namespace Welririx.Billing
                     {
                         if (!(this.CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeInsertSetup_Add)))
                         {
-                            lobjResult += EnableDisableNavigationButton("nbBillTypeInsertSetup", "btnSave", false);
+                            lobjResult += EnableDisableNavigationButton("nbBillTypeInsertSetup", "btnSave", true);
                         }
                     }
                 }

@@ -23,7 +23,7 @@ namespace Welririx.Billing
         private const string m_PAYORDERGrid = "grdPayOrder";
         private const int m_PAGE_WIDTH = 546;
         private const int m_PAGE_HEIGHT = 600;
-        private const string m_SVBillTypeKey = "";
+        private const string m_SVBillTypeKey = "BillTypeKey";
         #endregion Constants
 
         public struct ResultCodesApplet

@@ -256,7 +256,7 @@ namespace  Welririx.Billing
                     if ((result.IsSuccess == true) && (CurrentUser.HasAccess(8428) == false))
                     {
                         result = result + EnableDisableNavigationButton(
-                            "nbBillTypeMessagesSetup", "btnSave", false);
+                            "nbBillTypeMessagesSetup", "btnSave", true);
                     }
                 }
                 else
@@ -265,7 +265,7 @@ namespace  Welririx.Billing
                     if ((result.IsSuccess == true) && (CurrentUser.HasAccess(8427) == false))
                     {
                         result = result + EnableDisableNavigationButton(
-                            "nbBillTypeMessagesSetup", "btnSave", false);
+                            "nbBillTypeMessagesSetup", "btnSave", true);
                     }
                 }
             }
@@ -415,9 +415,7 @@ namespace  Welririx.Billing
             if (objParam != null && objParam.Length > 0)
             {
                 GridState retGridState = objParam[0] as GridState;
-                // retGridState is null if the first argument is not a GridState, and this line
-                // then throws.
-                if (retGridState.SelectedRows.Count > 0)
+                if (retGridState != null && retGridState.SelectedRows.Count > 0)
                 {
                     IBillTypeMessagesSetup objBillTypeMessagesSetup =(IBillTypeMessagesSetup)CompList.GetByID(m_BILLTYPEMESSAGESSetup);
 

@@ -875,7 +875,7 @@ namespace Welririx.Billing
                 // Enum.Parse throws if the drop-down value is not a DisplayMode name, so the
                 // drop-down values must match the enum names exactly.
                 DisplayMode l_mode = (DisplayMode)Enum.Parse(typeof(DisplayMode), Converter.CastToString(l_oDispMode));
-                l_result += SwapView("uccSurchargeDiscounts", PagePath + m_BILLTYPESURDISCLINEITEMSETUP_ASCX);
+                l_result += SwapView(base.GetDecoratedName("uccSurchargeDiscounts"), PagePath + m_BILLTYPESURDISCLINEITEMSETUP_ASCX);
                 if (l_result.IsSuccess)
                 {
                     l_result += LoadSurchargeAndDiscountRecordsOnly(l_mode);

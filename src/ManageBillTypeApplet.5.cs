@@ -517,7 +517,7 @@ namespace Welririx.Billing
 					DataSetPager paging = null;
 					results += iBillTypeComp.LoadLineItemSetupForBillType("Code", p_enDisplayMode, ref paging);
 
-					if (paging.Tables[0].Rows.Count > 0)
+					if (results.IsSuccess && paging.Tables[0].Rows.Count > 0)
 					{
 						DropDownBox surDisc = FindControl("dpSurDisc") as DropDownBox;
 						bool bSurDiscRecordExist = false;
@@ -570,8 +570,8 @@ namespace Welririx.Billing
 					}
 					else
 					{
-						// With no rows at all, the section is cleared and given the no-records
-						// title.
+						// With no rows at all, or when the load failed, the section is cleared and
+						// given the no-records title.
 						results += ShowHideSurchargeDiscountDropDown(false);
 					}
 				}

@@ -183,7 +183,7 @@ namespace Welririx.Billing
 						}
 						else
 						{
-							objResult = objResult + new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error, H.ServerApplication.Strings.LoadLocalString("OnConfirmDisassociateLineItemSetupSessionStateLost"));
+							objResult = objResult + new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error, H.ServerApplication.Strings.LoadLocalString("OnConfirmDisassociateLineItemSetupSessionStateLost"));
 						}
 					}
 					else

@@ -148,9 +148,7 @@ namespace Welririx.Billing
 					res += objMessages.LoadByKey();
 					objMessages.Code = loGridState.UpdatedRows[0].Cells[1].Value.ToString();
 					objMessages.Text = loGridState.UpdatedRows[0].Cells[2].Value.ToString();
-					// The result of Update is not added to res, so this handler reports success
-					// even when the update fails.
-					objMessages.Update();
+					res += objMessages.Update();
 				}
 				else
 				{

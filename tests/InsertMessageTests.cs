@@ -77,6 +77,17 @@ namespace Welririx.Billing.Tests
 			var insert = new BillTypeInsertSetup { BillTypeInsertSetupKey = int.Parse(key) };
 			Assert.True(insert.LoadByKey().IsSuccess);
 			Assert.Equal(new object[] { "Flyer " + m_Id, 7, "Edited", 109 }, new object[] { insert.InsertType, insert.InsertOrder, insert.Comments, insert.ConditionalFormula.HandlerKey });
+
+			// A user without the modify and add rights of inserts sees Save disabled.
+			WebSession.Denying("8429,8430", () =>
+			{
+				s = WebSession.Update(6, "tbInserts");
+				s.Post("OnChangeBillTypeInsert", key, "grdBillTypeInserts");
+				Assert.Contains("id=\"btnSave\" disabled", s.Html);
+				s.Post("OnCloseWindow", "", "btnClose");
+				s.Post("OnAddBillTypeInsert", "", "grdBillTypeInserts");
+				Assert.Contains("id=\"btnSave\" disabled", s.Html);
+			});
 		}
 
 		[Fact]

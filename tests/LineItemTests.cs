@@ -170,6 +170,9 @@ namespace Welririx.Billing.Tests
 			s.Mark("grdLineItem", "sel", keys[2]).Post("OnClickMoveRight", "", "btnRightShift");
 			s.Mark("grdLineItem", "sel", keys[0]);
 			s.Mark("grdLineItem", "sel", keys[1]).Post("OnClickMoveRight", "", "btnRightShift");
+			// Stored as C, A, B and opened again: moving A left leaves C before B.
+			s.Post("OnClickSave", "", "btnSave");
+			s.Post(rule, "", button);
 			s.Mark("grdPrintOrder", "sel", keys[0]).Post("OnClickMoveLeft", "", "btnLeftShift");
 			s.Post("OnClickSave", "", "btnSave");
 			Assert.Contains("UpdateBillTypeInformation.aspx", s.Url);

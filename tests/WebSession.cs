@@ -41,6 +41,16 @@ namespace Welririx.Billing.Tests
 			return System.IO.Path.Combine(dir, "src", "Database");
 		}
 
+		/// <summary>Runs act while the signed-in user is denied the access codes (web.config DeniedAccessCodes; the site restarts on each change).</summary>
+		public static void Denying(string codes, Action act)
+		{
+			string config = System.IO.Path.Combine(ScriptFolder(), "..", "web.config");
+			byte[] saved = System.IO.File.ReadAllBytes(config);
+			System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("\"DeniedAccessCodes\" value=\"\"", "\"DeniedAccessCodes\" value=\"" + codes + "\""));
+			try { System.Threading.Thread.Sleep(1000); act(); }
+			finally { System.IO.File.WriteAllBytes(config, saved); System.Threading.Thread.Sleep(1000); }
+		}
+
 		/// <summary>A name made unique, for the test's own rows.</summary>
 		public static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(); }
 
