@@ -34,7 +34,7 @@ namespace Welririx.Billing
         ///First we will check it's exists in Linking table as a child or parent
         IBillTypeLineItemCollection l_objLink = NewComponent(
               "Welririx.Billing.BillTypeLineItemCollection", CurrentUser) as IBillTypeLineItemCollection;
-        // The collection is first filtered by Parent. Line 49 clears it before the Child filter is
+        // The collection is first filtered by Parent. The Clear call below clears it before the Child filter is
         // set, so the two filters never combine.
         l_objLink.Parent = l_intLISuKey;
         l_Result += l_objLink.Load();
@@ -53,7 +53,7 @@ namespace Welririx.Billing
           }
           else
           {
-            // Clearing drops the parent filter and the rows already loaded, so Count at line 52
+            // Clearing drops the parent filter and the rows already loaded, so Count below
             // reflects only child links.
             l_objLink.Clear();
             l_objLink.Child = l_intLISuKey;
