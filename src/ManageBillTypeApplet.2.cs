@@ -369,7 +369,7 @@ namespace Welririx.Billing
             // View (state "ViewOnly") makes each tab read-only as it is filled.
             int l_intBillTypeKey = Converter.CastToInt(l_treeBillTypes.ActionNodeId);
             SaveStateValue(m_SESSION_FORM_MODE, enumFORM_MODE.MODIFY_BILL_TYPE);
-            SaveStateValue(m_SESSION_BILLTYPE_KEY, (int)l_intBillTypeKey);
+            SaveStateValue(m_SESSION_BILLTYPE_KEY, l_intBillTypeKey);
             if (l_Result.IsSuccess)
             {
               l_Result += OpenModalWindow(this.PagePath + "/UpdateBillTypeInformation.aspx",
@@ -383,7 +383,7 @@ namespace Welririx.Billing
             // OnConfirmDeleteBillType, reads it from state on a later request.
             int l_intBillTypeKey = Converter.CastToInt(l_treeBillTypes.ActionNodeId);
             SaveStateValue(m_SESSION_FORM_MODE, enumFORM_MODE.REMOVE_BILL_TYPE);
-            SaveStateValue(m_SESSION_BILLTYPE_KEY, (int)l_intBillTypeKey);
+            SaveStateValue(m_SESSION_BILLTYPE_KEY, l_intBillTypeKey);
             l_Result += DeleteBillType();
           }
         }

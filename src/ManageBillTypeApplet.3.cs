@@ -47,8 +47,7 @@ namespace Welririx.Billing
                             l_cnBillTypeSetup.DelinquentDateFormula.HandlerKey = l_nKey;
                             // The display name comes from the first selected row, so the picker's
                             // grid must expose a gcDispName cell.
-                            l_cnBillTypeSetup.DelinquentDateFormula.HandlerDisplayName = Converter.CastToString(((GridState.GridRow)
-                        (l_GridState.SelectedRows[0])).Cells["gcDispName"].Value);
+                            l_cnBillTypeSetup.DelinquentDateFormula.HandlerDisplayName = Converter.CastToString(l_GridState.SelectedRows[0].Cells["gcDispName"].Value);
                         }
                         else
                         {

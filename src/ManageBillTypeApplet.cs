@@ -796,7 +796,7 @@ namespace Welririx.Billing
 				GridState l_objGridState = (GridState) l_grdLineItems;
 				// At least one row must be selected. The first selected row decides which line
 				// item setup is edited.
-				GridState.GridRow l_objGridRow = (GridState.GridRow) l_objGridState.SelectedRows[0];
+				GridState.GridRow l_objGridRow = l_objGridState.SelectedRows[0];
 				string l_sLineItemSetupKey = 
 					Converter.CastToString(l_objGridRow.Cells["gcLineItemSetupKey"].Value);;
 
