@@ -572,10 +572,9 @@ namespace Welririx.Billing
                     if (l_oGridController != null)
                     {
                         GridState l_grBillLineItems = (GridState)l_oGridController;
-                        Object l_oSource = l_grBillLineItems.DataSource;
                         // The grid source is cast straight to DataView, so the line item grid must
                         // be bound to a DataView.
-                        DataView l_dtvBillLineItemSource = (DataView)l_oSource;
+                        DataView l_dtvBillLineItemSource = (DataView)l_grBillLineItems.DataSource;
 
                         if (l_dtvBillLineItemSource.Table.Rows.Count > 0)
                         {
@@ -623,8 +622,7 @@ namespace Welririx.Billing
                     if (l_oGridController != null)
                     {
                         GridState l_grBillLineItems = (GridState)l_oGridController;
-                        Object l_oSource = l_grBillLineItems.DataSource;
-                        DataView l_dtvBillLineItemSource = (DataView)l_oSource;
+                        DataView l_dtvBillLineItemSource = (DataView)l_grBillLineItems.DataSource;
 
                         if (l_dtvBillLineItemSource.Table.Rows.Count > 0)
                         {
@@ -665,8 +663,7 @@ namespace Welririx.Billing
                     if (l_oGridController != null)
                     {
                         GridState l_grBillLineItems = (GridState)l_oGridController;
-                        Object l_oSource = l_grBillLineItems.DataSource;
-                        DataView l_dtvBillLineItemSource = (DataView)l_oSource;
+                        DataView l_dtvBillLineItemSource = (DataView)l_grBillLineItems.DataSource;
 
                         if (l_dtvBillLineItemSource.Table.Rows.Count > 0)
                         {
