@@ -106,7 +106,7 @@ namespace Welririx.Billing
       else
       {
         // Reached when the line item grid's state cannot be found in the posted control values.
-        l_Result += new Result(this, 7, ResultSeverity.Error,
+        l_Result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error,
             LoadLocalString("OnDeleteLineItemSetupGridNotFound"));
       }
       return l_Result;
@@ -141,7 +141,7 @@ namespace Welririx.Billing
         {
           // A missing state value means the session lost track of the expired/non expired choice,
           // so no reload is attempted.
-          l_Result += new Result(this, 5, ResultSeverity.Error,
+          l_Result += new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error,
               LoadLocalString("OnLineItemEditLinkClosedSessionStateLost"));
         }
       }
@@ -240,7 +240,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    l_Result += new Result(this, 3, ResultSeverity.Error,
+                    l_Result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
                         LoadLocalString("OnShowExpiredLineItemsBillLineItemNotFound"));
                 }
             }
@@ -298,13 +298,13 @@ namespace Welririx.Billing
         }
         else
         {
-          l_Result += new Result(this, 3, ResultSeverity.Error,
+          l_Result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
               LoadLocalString("OnClickBillTypeKeywordSearchebKeywordNotFound"));
         }
       }
       else
       {
-        l_Result += new Result(this, 4, ResultSeverity.Error,
+        l_Result += new Result(this, ResultCodesApplet.NULLTreeState, ResultSeverity.Error,
               LoadLocalString("OnClickBillTypeKeywordSearchTreeStateNotFound"));
       }
       return l_Result;
@@ -390,7 +390,7 @@ namespace Welririx.Billing
       }
       else
       {
-        l_Result += new Result(this, 4, ResultSeverity.Error,
+        l_Result += new Result(this, ResultCodesApplet.NULLTreeState, ResultSeverity.Error,
               LoadLocalString("OnClickBillTypesContextMenuTreeStateNotFound"));
       }
       return l_Result;
@@ -535,7 +535,7 @@ namespace Welririx.Billing
         {
 
           // A failed root reset is treated as fatal, since the tree would be left stale.
-          l_Result += new Result(this, 1, ResultSeverity.FatalError,
+          l_Result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.FatalError,
               LoadLocalString("ReloadTreeUnabletoGenBillType"));
         }
       }
@@ -575,7 +575,7 @@ namespace Welririx.Billing
           }
           else
           {
-            l_Result += new Result(this, 5, ResultSeverity.Error,
+            l_Result += new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error,
                 LoadLocalString("OnConfirmDeleteBillTypeLostSession"));
           }
         }
@@ -652,14 +652,14 @@ namespace Welririx.Billing
             }
             else
             {
-              l_Result += new Result(this, 0, ResultSeverity.Error,
+              l_Result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                   LoadLocalString("OnBillTypeConditionFormulaClosedNullComponent"));
             }
           }
         }
         else
         {
-          l_Result += new Result(this, 7, ResultSeverity.Error,
+          l_Result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error,
               LoadLocalString("OnBillTypeConditionFormulaClosedNullGridState"));
         }
       }
@@ -759,14 +759,14 @@ namespace Welririx.Billing
             }
             else
             {
-              l_Result += new Result(this, 0, ResultSeverity.Error,
+              l_Result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                   LoadLocalString("OnDueDateFormulaClosedNullComponent"));
             }
           }
         }
         else
         {
-          l_Result += new Result(this, 7, ResultSeverity.Error,
+          l_Result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error,
               LoadLocalString("OnDueDateFormulaClosedNullGridState"));
         }
       }

@@ -51,13 +51,13 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("OnDelinquentDateFormulaClosedNullComponent", new string[0]));
+                            l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("OnDelinquentDateFormulaClosedNullComponent", new string[0]));
                         }
                     }
                 }
                 else
                 {
-                    l_result += new Result(this, 7, ResultSeverity.Error, LoadLocalString("OnDelinquentDateFormulaClosedNullGridState", new string[0]));
+                    l_result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error, LoadLocalString("OnDelinquentDateFormulaClosedNullGridState", new string[0]));
                 }
             }
 
@@ -151,7 +151,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("OnChangeConditionFormulaNullComponent", new string[0]));
+                l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("OnChangeConditionFormulaNullComponent", new string[0]));
             }
 
             return l_result;
@@ -198,7 +198,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("OnChangeDueDateFormulaNullComponent", new string[0]));
+                l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("OnChangeDueDateFormulaNullComponent", new string[0]));
             }
 
             return l_result;
@@ -246,7 +246,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("OnChangeDelinquentDateFormulaNullComponent", new string[0]));
+                l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("OnChangeDelinquentDateFormulaNullComponent", new string[0]));
             }
 
             return l_result;
@@ -269,7 +269,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 1, ResultSeverity.SystemError, LoadLocalString("OnPenaltyCodePopupUnabletoReadPenaltyCode", new string[0]));
+                l_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.SystemError, LoadLocalString("OnPenaltyCodePopupUnabletoReadPenaltyCode", new string[0]));
             }
 
             return l_result;
@@ -301,7 +301,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("OnPenaltyCodePopupClosedNullComponent", new string[0]));
+                        l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("OnPenaltyCodePopupClosedNullComponent", new string[0]));
                     }
                 }
             }
@@ -322,7 +322,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 1, ResultSeverity.SystemError, Welririx.Core.ServerApplication.Strings.LoadLocalString("OnPenaltyCodePopupUnabletoReadPenaltyCode", this));
+                l_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.SystemError, Welririx.Core.ServerApplication.Strings.LoadLocalString("OnPenaltyCodePopupUnabletoReadPenaltyCode", this));
             }
 
             return l_result;
@@ -354,7 +354,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        l_result += new Result(this, 0, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("OnPenaltyCodePopupClosedNullComponent", this));
+                        l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("OnPenaltyCodePopupClosedNullComponent", this));
                     }
                 }
             }
@@ -378,7 +378,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 0, ResultSeverity.Error, "Null BillType component in CompList in OnChangeWaivePenaltyCode().");
+                l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null BillType component in CompList in OnChangeWaivePenaltyCode().");
             }
 
             return l_result;
@@ -400,7 +400,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 0, ResultSeverity.Error, "Null BillType component in CompList in OnChangePenaltyCode().");
+                l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null BillType component in CompList in OnChangePenaltyCode().");
             }
 
             return l_result;
@@ -431,7 +431,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("OnConfirmSaveDuplicateBillTypeNullComponent", new string[0]));
+                    l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("OnConfirmSaveDuplicateBillTypeNullComponent", new string[0]));
                 }
             }
             return l_result;
@@ -458,7 +458,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("OnConfirmSaveOriginalBillTypeOnlyNullComponent", new string[0]));
+                    l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("OnConfirmSaveOriginalBillTypeOnlyNullComponent", new string[0]));
                 }
             }
             return l_result;
@@ -536,13 +536,13 @@ namespace Welririx.Billing
 
                             }
                         }
-                        else if (l_result.Code == 10 ||
-                            l_result.Code == 9)
+                        else if (l_result.Code == ResultCodesApplet.INVALIDDeliquencyDate ||
+                            l_result.Code == ResultCodesApplet.INVALIDDueDate)
                         {
                             l_result = Result.Success;
                         }
                     }
-                    else if (l_result.Code == 6)
+                    else if (l_result.Code == ResultCodesApplet.INVALIDDate)
                     {
                         l_result = Result.Success;
                     }
@@ -595,7 +595,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        l_result += new Result(this, 7, ResultSeverity.Error, LoadLocalString("OnClickBillTypePayOrderBillLineItemNotFound", new string[0]));
+                        l_result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error, LoadLocalString("OnClickBillTypePayOrderBillLineItemNotFound", new string[0]));
                     }
                 }
             }
@@ -636,7 +636,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        l_result += new Result(this, 7, ResultSeverity.Error, LoadLocalString("OnClickBillTypePrintOrderBillLineItemNotFound", new string[0]));
+                        l_result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error, LoadLocalString("OnClickBillTypePrintOrderBillLineItemNotFound", new string[0]));
                     }
                 }
             }
@@ -677,7 +677,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        l_result += new Result(this, 7, ResultSeverity.Error, LoadLocalString("OnClickBillTypePrintOrderBillLineItemNotFound", new string[0]));
+                        l_result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error, LoadLocalString("OnClickBillTypePrintOrderBillLineItemNotFound", new string[0]));
                     }
                 }
             }
@@ -852,7 +852,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_result += new Result(this, 0, ResultSeverity.Error, LoadLocalString("swap_LineItemSetupSectionNullBillTypeSetupObj", new string[0]));
+                l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("swap_LineItemSetupSectionNullBillTypeSetupObj", new string[0]));
             }
             if (Equals(GetStateValue("ViewOnly"), true)) l_result += FindChildControl(Page);
 

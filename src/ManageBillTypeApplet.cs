@@ -425,7 +425,7 @@ namespace Welririx.Billing
 			{
 				// error due to component being NULL
 				l_Result += new Result(
-					this, 0,
+					this, ResultCodesApplet.NULLComponent,
 					ResultSeverity.Error,
 					"CorrespondenceProcessSetup component is NULL in OnClickBillCorrespondenceSetup().",
 					l_Result.Exception);
@@ -518,7 +518,7 @@ namespace Welririx.Billing
 				{
 					// error due to component being NULL
 					l_Result += new Result(
-						this, 0,
+						this, ResultCodesApplet.NULLComponent,
 						ResultSeverity.Error,
 						"CorrespondenceProcessSetup component is NULL in OnClickBillCorrespondenceSetupClosed().",
 						l_Result.Exception);
@@ -656,7 +656,7 @@ namespace Welririx.Billing
 			}
 			catch (Exception l_e)
 			{
-				l_Result += new Result(this, 1, ResultSeverity.Error,l_e.Message);
+				l_Result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,l_e.Message);
 			}
 			return l_Result;
 		}
@@ -692,7 +692,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				l_Result += new Result(this, 5, ResultSeverity.Error,
+				l_Result += new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error,
 					LoadLocalString("OnAssociateLineItemSetupSessionStateLost"));
 			}
 			return l_Result;
@@ -769,7 +769,7 @@ namespace Welririx.Billing
 					else
 					{
 						// we lost session value
-						l_Result += new Result(this, 7, ResultSeverity.Error,
+						l_Result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error,
 							LoadLocalString("OnConfirmDisassociateLineItemSetupSessionStateLost"));
 					}
 
@@ -807,7 +807,7 @@ namespace Welririx.Billing
 			else
 			{
 				// display error message
-				l_Result += new Result(this, 7, ResultSeverity.Error,
+				l_Result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error,
 					LoadLocalString("OnClickLineItemEditLinkGridNotFound"));		
 			}
 
