@@ -351,7 +351,7 @@ namespace Welririx.Billing
                 {
                   this.SaveStateValue(m_SESSION_FORM_MODE, enumFORM_MODE.CREATE_BILL_TYPE);
                     l_Result += OpenModalWindow(PagePath + "/AddBillTypeInformation.aspx",
-                        m_PAGE_WIDTH, 880, m_CREATE_BILL_TYPE_ContextMenu);
+                        m_PAGE_WIDTH, m_PAGE_HIGHT_ADD, m_CREATE_BILL_TYPE_ContextMenu);
                 }
               }
             }
@@ -373,7 +373,7 @@ namespace Welririx.Billing
             if (l_Result.IsSuccess)
             {
               l_Result += OpenModalWindow(this.PagePath + "/UpdateBillTypeInformation.aspx",
-                          m_PAGE_WIDTH, 880, l_strMenuText);
+                          m_PAGE_WIDTH, m_PAGE_HIGHT_UPDATE, l_strMenuText);
             }
           }
           //Bug Id 12575
