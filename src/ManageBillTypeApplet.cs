@@ -345,7 +345,7 @@ namespace Welririx.Billing
 
 			// Only users who pass access check 9806 get the view page and the state values below;
 			// anyone else gets Success back with nothing set up.
-			if(CurrentUser.HasAccess(9806))
+			if(CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeSetup))
 			{
 				if(l_Result.IsSuccess)
 				{
@@ -373,7 +373,7 @@ namespace Welririx.Billing
 			Result l_Result = Result.Success;
 			// This path runs only with access 9806 and a non-null key. It puts the screen into
 			// modify mode for that key before the update page opens.
-			if(CurrentUser.HasAccess(9806) && objBillTypeKey != null)
+			if(CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeSetup) && objBillTypeKey != null)
 			{				
 				// CastToInt decides how a non-integer key is converted. The result becomes the key
 				// that OnAssociateLineItemSetup later reads.
