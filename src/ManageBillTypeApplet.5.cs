@@ -448,7 +448,7 @@ namespace Welririx.Billing
 			if (BillTypeKey != 0)
 			{
 				objBillType.BillTypeKey = BillTypeKey;
-                results += ((IComponent)objBillType).LoadByKey();
+                results += objBillType.LoadByKey();
 
 				if (results.IsSuccess)
 				{
