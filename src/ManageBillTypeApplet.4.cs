@@ -517,8 +517,7 @@ namespace Welririx.Billing
 
 		private object GetCurrentStateValue (string p_sStateValue)
 		{
-			object p_objState = GetStateValue (p_sStateValue);
-			return (p_objState);
+			return GetStateValue (p_sStateValue);
 		}
 
 		private int GetCurrentIntStateValue (string p_sStateValue)
@@ -642,8 +641,7 @@ namespace Welririx.Billing
 				// several matches it stays at NullDefault.StringDefault.
 				if (foundRows.Length == 1)
 				{
-					string sPARDescription = Converter.CastToString(foundRows[0]["Description"]);
-					p_sPARDescription = sPARDescription;
+					p_sPARDescription = Converter.CastToString(foundRows[0]["Description"]);
 				}
 			}
 
