@@ -103,7 +103,7 @@ namespace Welririx.Billing
 					}
 					else
 					{
-						result += new Result(this, 0, ResultSeverity.Error, (LoadLocalString("OnDueDateFormulaClosedNullComponent")));
+						result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, (LoadLocalString("OnDueDateFormulaClosedNullComponent")));
 					}
 				}
 			}
@@ -237,7 +237,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result (this, 1, ResultSeverity.Error, LoadLocalString ("AddBillTypeNodeUnableToCreateNewBillTypeSetup"));
+				result += new Result (this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, LoadLocalString ("AddBillTypeNodeUnableToCreateNewBillTypeSetup"));
 			}
 
 			return result;
@@ -301,7 +301,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result (this, 1, ResultSeverity.Error, LoadLocalString ("AddBillTypeContextMenuUnabletoCreateNewContextMenu"));
+				result += new Result (this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, LoadLocalString ("AddBillTypeContextMenuUnabletoCreateNewContextMenu"));
 			}
 
 			return result;
@@ -399,7 +399,7 @@ namespace Welririx.Billing
 			}
 			catch (Exception e)
 			{
-				result += new Result (this, 1, ResultSeverity.Error, LoadLocalString ("PopulateImagePathsFailtoPopulateHashtable"), e);
+				result += new Result (this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, LoadLocalString ("PopulateImagePathsFailtoPopulateHashtable"), e);
 			}
 
 			return result;
@@ -443,17 +443,17 @@ namespace Welririx.Billing
 							}
 							else
 							{
-								result += new Result (this, 2, ResultSeverity.Error, LoadLocalString ("DeleteBillTypeFailedtoLoadObj"));
+								result += new Result (this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, LoadLocalString ("DeleteBillTypeFailedtoLoadObj"));
 							}
 						}
 					}
 					else
 					{
-						result += new Result (this, 5, ResultSeverity.Error, LoadLocalString ("DeleteBillTypeSessionLost"));
+						result += new Result (this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error, LoadLocalString ("DeleteBillTypeSessionLost"));
 					}
 				}
 			}
-			else if (result.Code == 8L)
+			else if (result.Code == ResultCodesApplet.EXISTDependancy)
 			{
 				result += DisplayMessage ("DEPENDANCYFORBILLTYPEExists", m_SCREENTitle, NullDefault.StringDefault);
 				// Dependency code 8 is reported to the user as a message. The result is then
@@ -609,12 +609,12 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					result += new Result(this, 0, ResultSeverity.Error,(LoadLocalString("PopulatePaymentRulesNullBillTypeObj")));
+					result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,(LoadLocalString("PopulatePaymentRulesNullBillTypeObj")));
 				}
 			}
 			else
 			{
-				result += new Result(this, 3, ResultSeverity.Error,(LoadLocalString("PopulatePaymentRulesPaymentApplicationRuleNotFound")));
+				result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,(LoadLocalString("PopulatePaymentRulesPaymentApplicationRuleNotFound")));
 			}
 
 			return result;
@@ -731,12 +731,12 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					result += new Result(this, 0, ResultSeverity.Error,(LoadLocalString("PopulateTrackBilledReadingsNullBillTypeObj")));
+					result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,(LoadLocalString("PopulateTrackBilledReadingsNullBillTypeObj")));
 				}
 			}
 			else
 			{
-				result += new Result(this, 3, ResultSeverity.Error,(LoadLocalString("SetTrackBilledReadingsForBillTypeTrackBilledReadingNotFound")));
+				result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,(LoadLocalString("SetTrackBilledReadingsForBillTypeTrackBilledReadingNotFound")));
 			}
 			return result;
 		}
@@ -778,7 +778,7 @@ namespace Welririx.Billing
             }
             catch (Exception ex)
             {
-                result += new Result(this, 1, ResultSeverity.Error, Converter.CastToString(ex.Message));
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, Converter.CastToString(ex.Message));
             }
             return result;
         }
@@ -811,7 +811,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result (this, 2, ResultSeverity.Error, LoadLocalString ("LoadAndRenderSpecifiedLineItemSetupInformationFailtoLoadOp"));
+				result += new Result (this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, LoadLocalString ("LoadAndRenderSpecifiedLineItemSetupInformationFailtoLoadOp"));
 			}
 
 			return result;

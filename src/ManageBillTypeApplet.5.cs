@@ -149,26 +149,26 @@ namespace Welririx.Billing
 						}
 						else
 						{
-							results += new Result(this, 7, ResultSeverity.Error,
+							results += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error,
 								LoadLocalString("LoadAllExpireLineItemSetupForBillTypeBillLineItemNotFound")
 								);
 						}							
 					}
 					catch(Exception ex)
 					{
-						results += new Result(this, 1, ResultSeverity.Error,
+						results += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
 							Converter.CastToString(ex.Message));
 					}
 				}
 				else
 				{
-					results += new Result(this, 0, ResultSeverity.Error,
+					results += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 						LoadLocalString("LoadAllExpireLineItemSetupForBillTypeNullCollection"));
 				}
 			}
 			else
 			{
-				results += new Result(this, 5, ResultSeverity.Error,
+				results += new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error,
 					LoadLocalString("LoadAllExpireLineItemSetupForBillTypeSessionLost"));
 			}
 
@@ -279,14 +279,14 @@ namespace Welririx.Billing
 								}
 								else
 								{
-									results += new Result(this, 7, ResultSeverity.Error,
+									results += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error,
 										LoadLocalString("LoadAllNonExpireLineItemSetupForBillTypeBillLineItemNotFound"));
 								}
 							}
 						}
 						catch(Exception ex)
 						{
-							results += new Result(this, 1, ResultSeverity.Error,
+							results += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
 								Converter.CastToString(ex.Message));
 						}
 					}
@@ -294,7 +294,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				results += new Result(this, 5, ResultSeverity.Error,
+				results += new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error,
 					LoadLocalString("LoadAllNonExpireLineItemSetupForBillTypeSessionStateLost"));
 			}
 			
@@ -381,19 +381,19 @@ namespace Welririx.Billing
 					}
 					else
 					{
-						results += new Result(this, 2, ResultSeverity.Error,
+						results += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 							LoadLocalString("LoadBillTypesUnabletoBuildNode"));
 					}
 				}
 				else
 				{
-					results += new Result(this, 1, ResultSeverity.Error,
+					results += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
 						LoadLocalString("LoadBillTypesUnabletoBuildNode"));
 				}
 			}
 			else
 			{
-				results += new Result(this, 0, ResultSeverity.Fatal,
+				results += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Fatal,
 					LoadLocalString("LoadBillTypesUnabletoLoadCollection"));
 			}
 
@@ -422,12 +422,12 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					results += new Result(this, 0, ResultSeverity.Error, "BillTypeWriteOff Component is NULL in LoadWriteOffDetails().");
+					results += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "BillTypeWriteOff Component is NULL in LoadWriteOffDetails().");
 				}
 			}
 			else
 			{
-				results += new Result(this, 0, ResultSeverity.Error, "BillType Component is NULL in LoadWriteOffDetails().");
+				results += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "BillType Component is NULL in LoadWriteOffDetails().");
 			}
 
 			return results;
@@ -458,13 +458,13 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					results += new Result(this, 2, ResultSeverity.Error,
+					results += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 						LoadLocalString("LoadBillTypeDetailsFailLoadObj"));
 				}
 			}
 			else
 			{
-				results += new Result(this, 5, ResultSeverity.Error,
+				results += new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error,
 					LoadLocalString("LoadBillTypeDetailsSessionLost"));
 			}
 
@@ -761,7 +761,7 @@ namespace Welririx.Billing
 						{
 							results += Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_EXPIREDATEEditBox), strResponse));
 
-							results += new Result(this, 6, ResultSeverity.Error,
+							results += new Result(this, ResultCodesApplet.INVALIDDate, ResultSeverity.Error,
 								LoadLocalString("ExpireandEffectiveDatescannotNotbeSame"));
 						}
 					}
@@ -773,7 +773,7 @@ namespace Welririx.Billing
 						{
 							results += Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_EXPIREDATEEditBox), strResponse));
 
-							results += new Result(this, 6, ResultSeverity.Error,
+							results += new Result(this, ResultCodesApplet.INVALIDDate, ResultSeverity.Error,
                                 Welririx.Core.ServerApplication.Strings.LoadLocalString("ManageBillTypeApplet_ExpireearlierthanEffective")
 								);
 						}
@@ -786,20 +786,20 @@ namespace Welririx.Billing
 						{
 							results += Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_EXPIREDATEEditBox), strResponse));
 
-							results += new Result(this, 6, ResultSeverity.Error,
+							results += new Result(this, ResultCodesApplet.INVALIDDate, ResultSeverity.Error,
 								Welririx.Core.ServerApplication.Strings.LoadLocalString("ManageBillTypeApplet_CheckExpireDateExpireDateshouldbeGreaterthanToday"));
 						}
 					}
 				}
 				else
 				{
-					results += new Result(this, 3, ResultSeverity.Error,
+					results += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
 						LoadLocalString("CheckExpireDatedtEffectiveDateNotFound"));
 				}
 			}
 			else
 			{
-				results += new Result(this, 3, ResultSeverity.Error,
+				results += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
 					LoadLocalString("CheckExpireDateExpireDateNotFound"));
 			}
 
@@ -830,7 +830,7 @@ namespace Welririx.Billing
 					{
 						results += Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_DUEDATEDAYSEditBox), strResponse));
 
-						results += new Result(this, 9, ResultSeverity.Error,
+						results += new Result(this, ResultCodesApplet.INVALIDDueDate, ResultSeverity.Error,
 							LoadLocalString("DueDateandFormulacannotbeSpecified"));
 					}
 				}
@@ -842,14 +842,14 @@ namespace Welririx.Billing
 					{
 						results += Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_DELIQUENCYDATEDAYSEditBox), strResponse));
 
-						results += new Result(this, 10, ResultSeverity.Error,
+						results += new Result(this, ResultCodesApplet.INVALIDDeliquencyDate, ResultSeverity.Error,
 							LoadLocalString("DelinquencyDateFormulacannotbeSpeicif"));
 					}
 				}
 			}
 			else
 			{
-				results += new Result(this, 0, ResultSeverity.Error,
+				results += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 					LoadLocalString("ValidateDeliquencyAndDueDateNullObj")
 					);
 			}
@@ -991,14 +991,14 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					results += new Result(this, 0, ResultSeverity.Error,
+					results += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 						LoadLocalString("CouldnotCreateComponent"));
 				}
 			}
 
 			else
 			{
-				results += new Result(this, 0, ResultSeverity.Error,
+				results += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 					LoadLocalString("MissingComponent"));
 			}
 			return results;
