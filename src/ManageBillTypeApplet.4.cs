@@ -710,13 +710,13 @@ namespace Welririx.Billing
 						// NullDefault.IntDefault.
 						ddParRule.SelectedIndex = iSelectedIndex;
 					}
-					else if (result.Code == 47000L)
+					else if (result.Code == (long)ResultCodes.TrackBilledReadingsNotFound)
 					{
 						//Handles scenario when the datafile might not be found.
 						result = Result.Success;
 						result += DisplayMessage ("NOTFOUNDFile", m_SCREENTitle, NullDefault.StringDefault);
 					}
-					else if (result.Code == 47001L)
+					else if (result.Code == (long)ResultCodes.TrackBilledReadingsInvalidValue)
 					{
 						//Handles scenario when the datafile has an invalid or missing Node.
 						result = Result.Success;
