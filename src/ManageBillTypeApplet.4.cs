@@ -679,7 +679,7 @@ namespace Welririx.Billing
 			object obj = FindControl(m_TRACKBILLEDREADINGSDropDown);
 			if (obj != null)
 			{
-				DropDownBox ddParRule = (DropDownBox)obj;	   
+				DropDownBox ddTrackBilledReadings = (DropDownBox)obj;	   
 		
 				IBillTypeCollection oBillTypeCol = NewComponent(m_BILL_TYPE_SETUPSMoniker,CurrentUser) as IBillTypeCollection;
 				if (oBillTypeCol != null)
@@ -696,7 +696,7 @@ namespace Welririx.Billing
 
 						for (int iLoop = 0; iLoop < data.Rows.Count; iLoop++)
 						{
-							ddParRule.Items.Add(new DropDownItem(Converter.CastToString(data.Rows[iLoop]["id"]) , Converter.CastToString(data.Rows[iLoop]["value"]), NullDefault.StringDefault));
+							ddTrackBilledReadings.Items.Add(new DropDownItem(Converter.CastToString(data.Rows[iLoop]["id"]) , Converter.CastToString(data.Rows[iLoop]["value"]), NullDefault.StringDefault));
 							// Enum.Parse throws if a row's value is not a TrackReadingsBilledBy
 							// name or number. Every row from the list must therefore map onto the
 							// enum.
@@ -708,7 +708,7 @@ namespace Welririx.Billing
 
 						// If no row matches the bill type's setting, the index stays at
 						// NullDefault.IntDefault.
-						ddParRule.SelectedIndex = iSelectedIndex;
+						ddTrackBilledReadings.SelectedIndex = iSelectedIndex;
 					}
 					else if (result.Code == (long)ResultCodes.TrackBilledReadingsNotFound)
 					{
