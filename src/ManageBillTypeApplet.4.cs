@@ -783,7 +783,7 @@ namespace Welririx.Billing
             return result;
         }
 
-        private Result GetSpecifiedBillTypeCategory (int p_LineItemSetupKey, IBillType objBillType)
+        private Result GetSpecifiedBillTypeCategory (int p_BillTypeKey, IBillType objBillType)
 		{
 			Result result = Result.Success;
 
