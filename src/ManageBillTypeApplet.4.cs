@@ -522,11 +522,11 @@ namespace Welririx.Billing
 
 		private int GetCurrentIntStateValue (string p_sStateValue)
 		{
-			object p_objState = GetStateValue (p_sStateValue);
+			object objState = GetStateValue (p_sStateValue);
 
-			if (p_objState != null)
+			if (objState != null)
 			{
-				return Converter.CastToInt(p_objState);
+				return Converter.CastToInt(objState);
 			}
 			else
 			{
