@@ -481,8 +481,8 @@ namespace Welririx.Billing
 			Result results = Result.Success;
 
             int nBillTypeKey = GetCurrentIntStateValue(m_SESSION_BILLTYPE_KEY);
-			int nSurchargeDiscountKey = NullDefault.IntDefault;
-			string strSurDiscDesc = NullDefault.StringDefault;
+			int nDisplayModeValue = NullDefault.IntDefault;
+			string strDisplayModeName = NullDefault.StringDefault;
 
 			if (nBillTypeKey != 0)
 			{
@@ -499,9 +499,9 @@ namespace Welririx.Billing
 						// Each DisplayMode member becomes an item, with its name as text and its
 						// integer value as the item value. The passed mode is then selected by
 						// that same integer.
-						strSurDiscDesc = Enum.GetName(typeof(DisplayMode), displayModes.GetValue(i));
-						nSurchargeDiscountKey = (int)displayModes.GetValue(i);
-						ddDisplayMode.Items.Add(new DropDownItem(strSurDiscDesc, Converter.CastToString(nSurchargeDiscountKey), NullDefault.StringDefault));
+						strDisplayModeName = Enum.GetName(typeof(DisplayMode), displayModes.GetValue(i));
+						nDisplayModeValue = (int)displayModes.GetValue(i);
+						ddDisplayMode.Items.Add(new DropDownItem(strDisplayModeName, Converter.CastToString(nDisplayModeValue), NullDefault.StringDefault));
 					}
 
 					ddDisplayMode.SelectedValue = Converter.CastToString((int)p_enDisplayMode);
