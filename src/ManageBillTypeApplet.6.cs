@@ -195,7 +195,7 @@ namespace Welririx.Billing
         {
             Welririx.Core.Result objResult = Result.Success;
             bool bIsMaxGreater = false;
-            string sEveD = NullDefault.StringDefault;
+            string sMessage = NullDefault.StringDefault;
             // A null or empty control value counts as 0.
             decimal dPenaltyMinAmt = Converter.CastToDecimal(GetControlValueContaining(m_PENALTYMINAMTEditBox));
             decimal dPenaltyMaxAmt = Converter.CastToDecimal(GetControlValueContaining(m_PENALTYMAXAMTEditBox));
@@ -206,11 +206,11 @@ namespace Welririx.Billing
             {
                 if (dPenaltyMaxAmt < dPenaltyMinAmt)
                 {
-                    objResult += LoadLocalString(ref sEveD, "PENALTYMinMaxAmount");
+                    objResult += LoadLocalString(ref sMessage, "PENALTYMinMaxAmount");
 
                     if (objResult.IsSuccess)
                     {
-                        objResult += this.Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_PENALTYMAXAMTEditBox), sEveD));
+                        objResult += this.Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_PENALTYMAXAMTEditBox), sMessage));
                         bIsMaxGreater = true;
                     }
                 }
@@ -294,10 +294,10 @@ namespace Welririx.Billing
                                 else if (enumFormMode == enumFORM_MODE.MODIFY_BILL_TYPE)
                                 {
                                     object objValue = GetStateValue(m_SESSION_DISPALY_MODE);
-                                    string sEveD = NullDefault.StringDefault;
+                                    string sDisplayMode = NullDefault.StringDefault;
                                     if (objValue != null)
                                     {
-                                        sEveD = Welririx.Core.Converter.CastToString(objValue);
+                                        sDisplayMode = Welririx.Core.Converter.CastToString(objValue);
                                     }
 
                                     if (objResult.IsSuccess)
@@ -306,15 +306,15 @@ namespace Welririx.Billing
                                         // revived through the add-style checks, while current and
                                         // future records use their own paths; any other value
                                         // saves nothing in modify mode.
-                                        if (sEveD.Equals("EXPIRED"))
+                                        if (sDisplayMode.Equals("EXPIRED"))
                                         {
                                             objResult += SaveExpireToActiveRecord(objBillType);
                                         }
-                                        else if (sEveD.Equals(m_SESSION_DISPALY_MODE))
+                                        else if (sDisplayMode.Equals(m_SESSION_DISPALY_MODE))
                                         {
                                             objResult += SaveCurrentRecord(objBillType);
                                         }
-                                        else if (sEveD.Equals("FUTURE"))
+                                        else if (sDisplayMode.Equals("FUTURE"))
                                         {
 
                                             objResult += SaveFutureRecord(objBillType);
