@@ -46,13 +46,13 @@ namespace Welririx.Billing
                     {
                         if (objBillCollection.Count >= 1)
                         {
-                            objResult += new Result(this, 8, ResultSeverity.Error, LoadLocalString("DependancyExistsinBillTable"));
+                            objResult += new Result(this, ResultCodesApplet.EXISTDependancy, ResultSeverity.Error, LoadLocalString("DependancyExistsinBillTable"));
                         }
                     }
                 }
                 else
                 {
-                    objResult += new Result(this, 5, ResultSeverity.Error, LoadLocalString("DependencyForBillTypeExistsSessionStateLost"));
+                    objResult += new Result(this, ResultCodesApplet.LOSTSessionState, ResultSeverity.Error, LoadLocalString("DependencyForBillTypeExistsSessionStateLost"));
                 }
             }
 
@@ -87,7 +87,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    objResult += new Result(this, 2, ResultSeverity.Error, LoadLocalString("HasLineItemsAssociationFailtoLoadCollection"));
+                    objResult += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, LoadLocalString("HasLineItemsAssociationFailtoLoadCollection"));
                 }
             }
 
@@ -340,18 +340,18 @@ namespace Welririx.Billing
                         if (!objResult.IsSuccess)
                         {
                             //Return an error if something went wrong.
-                            objResult += new Result(this, 1, ResultSeverity.Error, "Bill Type Save Operation Failed.");
+                            objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Bill Type Save Operation Failed.");
                         }
                     }
                 }
                 else
                 {
-                    objResult += new Result(this, 0, ResultSeverity.Error, "BillTypeWriteOff component is NULL in SaveBillType().");
+                    objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "BillTypeWriteOff component is NULL in SaveBillType().");
                 }
             }
             else
             {
-                objResult += new Result(this, 0, ResultSeverity.Error, LoadLocalString("SaveBillTypeNullObj"));
+                objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("SaveBillTypeNullObj"));
             }
 
             return objResult;
@@ -507,7 +507,7 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            objResult += new Result(this, 0, ResultSeverity.Error, "LineItemSetupCollection component is NULL in ValidateEarlyDiscountPenaltyLineItem().");
+                            objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "LineItemSetupCollection component is NULL in ValidateEarlyDiscountPenaltyLineItem().");
                         }
 
                         // If the collection component was null, the error appended above makes
@@ -563,13 +563,13 @@ namespace Welririx.Billing
                         } // objResult.IsSuccess
                         else
                         {
-                            objResult += new Result(this, 2, ResultSeverity.Error,
+                            objResult += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                 "Load failed on LineItem Setup object in ValidateEarlyDiscountPenaltyLineItem().");
                         }
                     }
                     else
                     {
-                        objResult += new Result(this, 0, ResultSeverity.Error, "LineItemSetup component is NULL in ValidateEarlyDiscountPenaltyLineItem().");
+                        objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "LineItemSetup component is NULL in ValidateEarlyDiscountPenaltyLineItem().");
                     }
                 }
                 else
@@ -988,7 +988,7 @@ namespace Welririx.Billing
             }
             else
             {
-                objResult += new Result(this, 0, ResultSeverity.Error, "BillTypeWriteOff component is NULL in SetWriteOffSetups().");
+                objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "BillTypeWriteOff component is NULL in SetWriteOffSetups().");
             }
 
             return objResult;

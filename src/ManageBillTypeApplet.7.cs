@@ -31,7 +31,7 @@ namespace Welririx.Billing
 			if( billTypeWriteOff != null )
 				objResult = objResult + billTypeWriteOff.Clear();
 			else
-				objResult = objResult + new Result( this, 0, ResultSeverity.Error, "BillTypeWriteOff component is NULL in OnCloseBillType()." );
+				objResult = objResult + new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "BillTypeWriteOff component is NULL in OnCloseBillType()." );
 			/* Code End : To cancel all transactions to the WriteOff Component */
 
 			if( objResult.IsSuccess )
@@ -378,7 +378,7 @@ namespace Welririx.Billing
 					new object[] { LineItemSetupTypeIndicator.Adjustment, "CR", objBillType.BillingFamily });
 			}
 			else
-				objResult = objResult + new Result( this, 0, ResultSeverity.Error, "BillType component is Null in OnClickAdjustmentTypePopup()." );
+				objResult = objResult + new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "BillType component is Null in OnClickAdjustmentTypePopup()." );
 
 			return objResult;
 		}
@@ -402,7 +402,7 @@ namespace Welririx.Billing
 						objBillTypeWriteOff.DefaultAdjustmentCode.LineItemSetupKey = Converter.CastToInt( objGridState.SelectedRows[0].Cells["LineItemSetup.LineItemSetupKey"].Value );
 					}
 					else
-						objResult = objResult + new Result( this, 0, ResultSeverity.Error, "Null object BillTypeWriteOff in OnCloseAdjustmentTypePopup()." );
+						objResult = objResult + new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null object BillTypeWriteOff in OnCloseAdjustmentTypePopup()." );
 
 				}
 			}
@@ -575,7 +575,7 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					objResult = objResult + new Result( this, 0, ResultSeverity.Error, "NULL BillTypeInsertSetup component in CompList in OnDeleteBillTypeInsert()." );
+					objResult = objResult + new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL BillTypeInsertSetup component in CompList in OnDeleteBillTypeInsert()." );
 				}
 			}
 			return (objResult);
@@ -735,7 +735,7 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					objResult = objResult + new Result( this, 0, ResultSeverity.Error, "NULL BillTypeMessagesSetup component in CompList in OnDeleteBillTypeMessage()." );
+					objResult = objResult + new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL BillTypeMessagesSetup component in CompList in OnDeleteBillTypeMessage()." );
 				}
 			}
 			return (objResult);
