@@ -178,10 +178,8 @@ namespace Welririx.Billing
             GridState gsNonDiscounted = (GridState)GetControlValueContaining(m_NOTDISCOUNTEDLineItemSetupGrid);
             if ((gsDiscounted != null) && (gsNonDiscounted != null))
             {
-                object dvDiscountedObj = gsDiscounted.DataSource;
-                DataView dvDiscounted = (DataView)dvDiscountedObj;
-                object dvNoDiscountedObj = gsNonDiscounted.DataSource;
-                DataView dvNoDiscounted = (DataView)dvNoDiscountedObj;
+                DataView dvDiscounted = (DataView)gsDiscounted.DataSource;
+                DataView dvNoDiscounted = (DataView)gsNonDiscounted.DataSource;
 
                 try
                 {
@@ -243,10 +241,8 @@ namespace Welririx.Billing
             GridState gsNonDiscounted = (GridState)GetControlValueContaining(m_NOTDISCOUNTEDLineItemSetupGrid);
             if ((gsDiscounted != null) && (gsNonDiscounted != null))
             {
-                object objGsDiscounted = gsDiscounted.DataSource;
-                DataView dvGsDiscounted = (DataView)objGsDiscounted;
-                object objGsNonDiscounted = gsNonDiscounted.DataSource;
-                DataView dvGsNonDiscounted = (DataView)objGsNonDiscounted;
+                DataView dvGsDiscounted = (DataView)gsDiscounted.DataSource;
+                DataView dvGsNonDiscounted = (DataView)gsNonDiscounted.DataSource;
                 DataRow[] dtRow;
                 try
                 {
@@ -275,10 +271,9 @@ namespace Welririx.Billing
                                     dtRow[0]["gcRightLineItemType"],
                                 }
                                 );
-                            DataRow dtLclRow = dtRow[0];
                             // The row is removed only after its values have been copied to the
                             // other side.
-                            dvGsDiscounted.Table.Rows.Remove(dtLclRow);
+                            dvGsDiscounted.Table.Rows.Remove(dtRow[0]);
                         }
                     }
                     // AcceptChanges is called after the loop so that removed rows are gone, not
@@ -319,10 +314,8 @@ namespace Welririx.Billing
             if ((gsNonDiscounted != null) && (gsDiscounted != null))
             {
 
-                object objGsNonDiscounted = gsNonDiscounted.DataSource;
-                DataView dvGsNonDiscounted = (DataView)objGsNonDiscounted;
-                object objGsDiscounted = gsDiscounted.DataSource;
-                DataView dvGsDiscounted = (DataView)objGsDiscounted;
+                DataView dvGsNonDiscounted = (DataView)gsNonDiscounted.DataSource;
+                DataView dvGsDiscounted = (DataView)gsDiscounted.DataSource;
                 DataRow[] dtRow;
                 try
                 {
@@ -354,8 +347,7 @@ namespace Welririx.Billing
                                 }
                                 );
                             
-                            DataRow dtLclRow = dtRow[0];
-                            dvGsNonDiscounted.Table.Rows.Remove(dtLclRow);
+                            dvGsNonDiscounted.Table.Rows.Remove(dtRow[0]);
                             // Here changes are accepted after each row, so a later Select in this
                             // loop never sees a row marked Deleted.
                             dvGsDiscounted.Table.AcceptChanges();
@@ -442,8 +434,7 @@ namespace Welririx.Billing
                         object objStateValue = GetStateValue(m_SVPREVIOUSDISPLAYMODE);
                         if (objStateValue != null)
                         {
-                            object prevdisplayMode = objStateValue;
-                            DisplayMode enDisplayModePrev = (DisplayMode)(Enum.Parse(typeof(DisplayMode), Converter.CastToString(prevdisplayMode)));
+                            DisplayMode enDisplayModePrev = (DisplayMode)(Enum.Parse(typeof(DisplayMode), Converter.CastToString(objStateValue)));
                             // Yes saves with the mode stored before the dropdown changed, because
                             // the grid still holds rows filtered by that earlier mode. Saving with
                             // the newly chosen mode would compare the grid against the wrong set
@@ -1247,8 +1238,7 @@ namespace Welririx.Billing
                 GridState gsDiscounted = (GridState)GetControlValueContaining(m_DISCOUNTEDLineItemSetupGrid);
                 if (gsDiscounted != null)
                 {
-                    object objGsDiscounted = gsDiscounted.DataSource;
-                    DataView dvGsDiscounted = (DataView)objGsDiscounted;
+                    DataView dvGsDiscounted = (DataView)gsDiscounted.DataSource;
                     // The links are loaded under the same display mode that filtered the grid. The
                     // comparison must use the mode the grid was built with, or links hidden by the
                     // filter would look removed and be deleted.
