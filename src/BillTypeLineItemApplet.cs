@@ -515,8 +515,8 @@ namespace Welririx.Billing
                 {
                     DataSetPager dsUnLinkBillTypeLineItemSetup = null;
 
-                    IBillTypeLineItemSetupCollection objcub = NewComponent("Welririx.Billing.BillTypeLineItemSetupCollection") as IBillTypeLineItemSetupCollection;
-                    if (objcub != null)
+                    IBillTypeLineItemSetupCollection objBillTypeLineItemSetups = NewComponent("Welririx.Billing.BillTypeLineItemSetupCollection") as IBillTypeLineItemSetupCollection;
+                    if (objBillTypeLineItemSetups != null)
                     {
                         string sSurOrDisc = NullDefault.StringDefault;
                         //Expired line items are excluded from the left side pane
@@ -530,7 +530,7 @@ namespace Welririx.Billing
                                 sSurOrDisc = "DISCOUNT";
                                 //The setup being edited is a Discount Linetype
                                 //...Only add the Discount Linetypes
-                                result += objcub.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "DISCOUNT", 
+                                result += objBillTypeLineItemSetups.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "DISCOUNT", 
                                     ((IBillTypeBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).BillType).BillTypeKey, 
                                     ref dsUnLinkBillTypeLineItemSetup);
                             }
@@ -539,7 +539,7 @@ namespace Welririx.Billing
                                 sSurOrDisc = "SURCHARGE";
                                 //The setup being edited is a Surcharge Linetype
                                 //...Only add the Surcharge Linetypes
-                                result += objcub.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "SURCHARGE",
+                                result += objBillTypeLineItemSetups.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "SURCHARGE",
                                     ((IBillTypeBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).BillType).BillTypeKey, 
                                     ref dsUnLinkBillTypeLineItemSetup);
                             }
@@ -676,8 +676,8 @@ namespace Welririx.Billing
                 {
                     if (!result.IsNoDataFound)
                     {
-                        IBillTypeLineItemSetupCollection objcub = NewComponent("Welririx.Billing.BillTypeLineItemSetupCollection") as IBillTypeLineItemSetupCollection;
-                        if (objcub != null)
+                        IBillTypeLineItemSetupCollection objBillTypeLineItemSetups = NewComponent("Welririx.Billing.BillTypeLineItemSetupCollection") as IBillTypeLineItemSetupCollection;
+                        if (objBillTypeLineItemSetups != null)
                         {
 							DataSetPager dsUnLinkBillTypeLineItemSetup = null;
                             string sSurOrDisc = NullDefault.StringDefault;
@@ -690,7 +690,7 @@ namespace Welririx.Billing
                                 if (((ILineItemSetupBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).LineItemSetup).ExpireDate == NullDefault.DateTimeDefault ||
                                     ((ILineItemSetupBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).LineItemSetup).ExpireDate > System.DateTime.Today)
                                 {
-                                    result += objcub.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "DISCOUNT",
+                                    result += objBillTypeLineItemSetups.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "DISCOUNT",
                                         ((IBillTypeBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).BillType).BillTypeKey,
                                         ref dsUnLinkBillTypeLineItemSetup);
                                 }
@@ -703,7 +703,7 @@ namespace Welririx.Billing
                                 if (((ILineItemSetupBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).LineItemSetup).ExpireDate == NullDefault.DateTimeDefault ||
                                     ((ILineItemSetupBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).LineItemSetup).ExpireDate > System.DateTime.Today)
                                 {
-                                    result += objcub.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "SURCHARGE",
+                                    result += objBillTypeLineItemSetups.LoadUnLinkedBillTypeLineItemSetup(iBillTypeLineItemSetupKey, "SURCHARGE",
                                         ((IBillTypeBase)((IBillTypeLineItemSetupBase)objBillTypeLineItemSetup).BillType).BillTypeKey,
                                         ref dsUnLinkBillTypeLineItemSetup);
                                 }
@@ -932,14 +932,14 @@ namespace Welririx.Billing
         private Result LoadBillTypeLineItems(IBillTypeLineItemCollection p_objBillTypeLineItemCollection, int p_iBillTypeLineItemParentKeySetupKey, DisplayMode p_enDisplayMode)
         {
             Result result = Result.Success;
-            IBillTypeLineItemCollection objtype = NewComponent(m_BILLTYPELINEITEMSMoniker) as IBillTypeLineItemCollection;
-            if (objtype != null)
+            IBillTypeLineItemCollection objAllBillTypeLineItems = NewComponent(m_BILLTYPELINEITEMSMoniker) as IBillTypeLineItemCollection;
+            if (objAllBillTypeLineItems != null)
             {
-                ((IBillTypeLineItemCollectionBase)objtype).Parent = p_iBillTypeLineItemParentKeySetupKey;
-                result += objtype.Load();
+                ((IBillTypeLineItemCollectionBase)objAllBillTypeLineItems).Parent = p_iBillTypeLineItemParentKeySetupKey;
+                result += objAllBillTypeLineItems.Load();
                 if (result.IsSuccess)
                 {
-                    foreach (IBillTypeLineItem objBillTypeLineItem in objtype)
+                    foreach (IBillTypeLineItem objBillTypeLineItem in objAllBillTypeLineItems)
                     {
                         // All adds every loaded link without a date test.
                         if (p_enDisplayMode == DisplayMode.All)
