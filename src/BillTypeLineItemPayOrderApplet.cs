@@ -210,7 +210,7 @@ namespace Welririx.Billing
             }
             catch (Exception e)
             {
-                result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
             }
 
             return result;
@@ -255,13 +255,13 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_OnClickSaveSaveOpeFailed"));
+                        result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_OnClickSaveSaveOpeFailed"));
                     }
                 }
             }
             else
             {
-                result += new Result(this, (long)  ResultCodesApplet.NULLComponent, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_OnClickSaveNullComponent"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_OnClickSaveNullComponent"));
                 return result;
 
             }
@@ -373,22 +373,22 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            result += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_LoadBillTypeLineItemUnabletoFindGrid"));                            
+                            result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_LoadBillTypeLineItemUnabletoFindGrid"));                            
                         }
                     }
                     catch (Exception e)
                     {
-                        result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
+                        result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
                     }
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_LoadBillTypeLineItemUnableLoadRecord"));
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_LoadBillTypeLineItemUnableLoadRecord"));
                 }
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_LoadBillTypeLineItemNullObjComponent"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_LoadBillTypeLineItemNullObjComponent"));
             }
             return result;
         }
@@ -530,12 +530,12 @@ namespace Welririx.Billing
                 }
                 catch (Exception e)
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
                 }
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLGridState, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_SetPrincipalOrPenaltyPayOrderForUpdateCouldNotFindGridState"));
+                result += new Result(this, ResultCodesApplet.NULLGridState, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeLineItemPayOrderApplet_SetPrincipalOrPenaltyPayOrderForUpdateCouldNotFindGridState"));
             }
             p_DataTable = dtSelected;
             return result;
@@ -577,7 +577,7 @@ namespace Welririx.Billing
             }
             catch (Exception e)
             {
-                result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e.Message);
             }
             return result;
         }
