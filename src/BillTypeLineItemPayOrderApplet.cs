@@ -459,8 +459,7 @@ namespace Welririx.Billing
 
                 try
                 {
-                    object gridDataSourceObj = gs.DataSource;
-                    DataView dvGridDataSource = (DataView)gridDataSourceObj;
+                    DataView dvGridDataSource = (DataView)gs.DataSource;
 
                     int iIndex = NullDefault.IntDefault;
                     
