@@ -130,15 +130,15 @@ namespace Welririx.Billing
             Result result = Result.Success;
             if (result.IsSuccess == true && p_Parent != null)
             {
-                foreach (System.Web.UI.Control child_ID in p_Parent.Controls)
+                foreach (System.Web.UI.Control childControl in p_Parent.Controls)
                 {
                     if (result.IsSuccess)
                     {
-                        if (child_ID is GroupArea)
+                        if (childControl is GroupArea)
                         {
                             // Inside a GroupArea only direct children are disabled; nested
                             // containers in it are not walked.
-                            IEnumerator idDictionaryEnum = child_ID.Controls.GetEnumerator();
+                            IEnumerator idDictionaryEnum = childControl.Controls.GetEnumerator();
                             while (idDictionaryEnum.MoveNext())
                             {
                                 if (result.IsSuccess)
@@ -150,7 +150,7 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            result += FindChildControl(child_ID);
+                            result += FindChildControl(childControl);
                         }
                     }
 
