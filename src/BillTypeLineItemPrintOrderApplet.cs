@@ -280,8 +280,7 @@ namespace Welririx.Billing
                         Welririx.Core.Converter.CastToInt(rows[0]["gcBillTypeLineItemSetupkeyGreaterThanZero"]),
                         Welririx.Core.Converter.CastToString(rows[0]["gcLineItem"]),
                         NullDefault.IntDefault});
-                    DataRow remove = rows[0];
-                    l_oLineItemRemoved.Table.Rows.Remove(remove);
+                    l_oLineItemRemoved.Table.Rows.Remove(rows[0]);
                     l_oLineItemRemoved.Table.AcceptChanges();
                     l_oLIneItem.Table.AcceptChanges();
                 }
@@ -349,8 +348,7 @@ namespace Welririx.Billing
                         Welririx.Core.Converter.CastToInt(l_oLIneItem[0]["gcBillTypeLineItemSetupkeyZero"]),
                         Welririx.Core.Converter.CastToString(l_oLIneItem[0]["gcLineItemZero"]),
                         l_iDisplayOrder});
-                    DataRow remove = l_oLIneItem[0];
-                    l_oLineItemAdded.Table.Rows.Remove(remove);
+                    l_oLineItemAdded.Table.Rows.Remove(l_oLIneItem[0]);
                 }
             }
 
