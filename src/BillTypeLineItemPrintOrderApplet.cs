@@ -266,14 +266,14 @@ namespace Welririx.Billing
             GridState l_oLineItemGrid = GetControlValueContaining<GridState>(m_GRIDLineItem);
             DataView l_oLIneItem = l_oLineItemGrid.Data;
             DataView l_oLineItemRemoved = l_oLIneItemPrintOrderGrid.Data;
-            int l_iLineItemSetupKey = NullDefault.IntDefault;
+            int l_iPrintOrder = NullDefault.IntDefault;
 
             for (int i = 0; i < l_oLIneItemPrintOrderGrid.SelectedRows.Count; i++)
             {
-                l_iLineItemSetupKey = Converter.CastToInt(l_oLIneItemPrintOrderGrid.SelectedRows[i].Cells["gcLineItemPrintOrder"].Value);
+                l_iPrintOrder = Converter.CastToInt(l_oLIneItemPrintOrderGrid.SelectedRows[i].Cells["gcLineItemPrintOrder"].Value);
                 // Rows are matched by print order value, which works only while those values are
                 // unique in the grid.
-                DataRow[] rows = l_oLineItemRemoved.Table.Select(" gcLineItemPrintOrder = " + l_iLineItemSetupKey);
+                DataRow[] rows = l_oLineItemRemoved.Table.Select(" gcLineItemPrintOrder = " + l_iPrintOrder);
                 if (rows.Length > 0)
                 {
                     l_oLIneItem.Table.Rows.Add(new object[] {
