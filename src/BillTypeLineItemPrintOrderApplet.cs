@@ -125,10 +125,10 @@ namespace Welririx.Billing
                 {
                     if (objChildControl is Welririx.UI.Web.Controls.GroupArea)
                     {
-                        IEnumerator control = objChildControl.Controls.GetEnumerator();
-                        while (control.MoveNext())
+                        IEnumerator idDictionaryEnum = objChildControl.Controls.GetEnumerator();
+                        while (idDictionaryEnum.MoveNext())
                         {
-                            result += DisableControls(control);
+                            result += DisableControls(idDictionaryEnum);
                             if (!result.IsSuccess)
                             {
                                 break;
