@@ -300,7 +300,7 @@ namespace Welririx.Billing
             }
             else
             {
-                lobjResult += new Result(this, (long)(ResultCodesApplet.NULLComponent), "NULL BillTypeInsertSetup component in CompList in AddBillTypeInsertSetup().");
+                lobjResult += new Result(this, ResultCodesApplet.NULLComponent, "NULL BillTypeInsertSetup component in CompList in AddBillTypeInsertSetup().");
             }
 
             return lobjResult;
@@ -338,7 +338,7 @@ namespace Welririx.Billing
             }
             else
             {
-                lobjResult += new Result(this, (long)(ResultCodesApplet.NULLComponent), "NULL BillTypeInsertSetup component in CompList in EditBillTypeInsert().");
+                lobjResult += new Result(this, ResultCodesApplet.NULLComponent, "NULL BillTypeInsertSetup component in CompList in EditBillTypeInsert().");
             }
 
             return lobjResult;
@@ -373,7 +373,7 @@ namespace Welririx.Billing
             }
             else
             {
-                lobjResult += new Result(this, (long)(ResultCodesApplet.NULLComponent), "NULL BillTypeInsertSetup component in CompList in OpenPopUpinEditMode().");
+                lobjResult += new Result(this, ResultCodesApplet.NULLComponent, "NULL BillTypeInsertSetup component in CompList in OpenPopUpinEditMode().");
             }
             return lobjResult;
         }
@@ -390,7 +390,7 @@ namespace Welririx.Billing
             }
             else
             {
-                lobjResult += new Result(this, (long)(ResultCodesApplet.FAILEDOperation), "Unable to read resource file in DisplayMessage().");
+                lobjResult += new Result(this, ResultCodesApplet.FAILEDOperation, "Unable to read resource file in DisplayMessage().");
             }
             return lobjResult;
         }
