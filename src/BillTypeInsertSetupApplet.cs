@@ -243,13 +243,13 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            lobjResult += new Result(this, 0, ServerApplication.Strings.LoadLocalString("BillTypeInsertSetupApplet_OnBillTypeInsertConditionFormulaClosedNullComponent"));
+                            lobjResult += new Result(this, ResultCodesApplet.NULLComponent, ServerApplication.Strings.LoadLocalString("BillTypeInsertSetupApplet_OnBillTypeInsertConditionFormulaClosedNullComponent"));
                         }
                     }
                 }
                 else
                 {
-                    lobjResult += new Result(this, 1, ServerApplication.Strings.LoadLocalString("BillTypeInsertSetupApplet_OnBillTypeInsertConditionFormulaClosedNullGridState"));
+                    lobjResult += new Result(this, ResultCodesApplet.NULLGridState, ServerApplication.Strings.LoadLocalString("BillTypeInsertSetupApplet_OnBillTypeInsertConditionFormulaClosedNullGridState"));
                 }
             }
             return lobjResult;
@@ -440,7 +440,7 @@ namespace Welririx.Billing
             }
             else
             {
-                lresult += new Result(this, 0, ServerApplication.Strings.LoadLocalString("BillTypeInsertSetupApplet_OnChangeConditionFormulaNullComponent"));
+                lresult += new Result(this, ResultCodesApplet.NULLComponent, ServerApplication.Strings.LoadLocalString("BillTypeInsertSetupApplet_OnChangeConditionFormulaNullComponent"));
             }
             return lresult;
         }
