@@ -354,7 +354,7 @@ namespace Welririx.Billing
         private Result OpenPopUpInEditMode(string p_strBillTypeInsertSetupKey)
         {
             Result lobjResult = Result.Success;
-            Result llngResult = Result.Success;
+            Result lobjLoadResult = Result.Success;
 
             IBillTypeInsertSetup lobjBillTypeInsert = (IBillTypeInsertSetup)CompList.GetByID(m_BILLTYPEINSERTSetup);
 
@@ -363,9 +363,9 @@ namespace Welririx.Billing
                 if (p_strBillTypeInsertSetupKey != NullDefault.StringDefault)
                 {
                     lobjBillTypeInsert.BillTypeInsertSetupKey = Converter.CastToInt(p_strBillTypeInsertSetupKey);
-                    llngResult = lobjBillTypeInsert.LoadByKey();
-                    lobjResult = lobjResult + llngResult;
-                    if (lobjResult.IsSuccess && !llngResult.IsNoDataFound)
+                    lobjLoadResult = lobjBillTypeInsert.LoadByKey();
+                    lobjResult = lobjResult + lobjLoadResult;
+                    if (lobjResult.IsSuccess && !lobjLoadResult.IsNoDataFound)
                     {
                         lobjResult = lobjResult + this.EnableControl("ebInsertType", false);
                     }
