@@ -375,7 +375,7 @@ namespace  Welririx.Billing
                         }
                         else
                         {
-                            result += new Result(this, 0, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeMessagesSetupApplet_OnBillTypeMessagesConditionFormulaClosedNullComponent"));
+                            result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeMessagesSetupApplet_OnBillTypeMessagesConditionFormulaClosedNullComponent"));
                         }
                     }
                 }
@@ -432,7 +432,7 @@ namespace  Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, (long)0, ResultSeverity.Error, "Null component Payment Arrangement in OnArrangedByClose().");
+                        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null component Payment Arrangement in OnArrangedByClose().");
                     }
                 }
             }
@@ -495,7 +495,7 @@ namespace  Welririx.Billing
 			}
 			else
 			{
-                result += new Result(this, (long)0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                     "NULL BillTypeMessagesSetup component " +
                     "in CompList in AddBillTypeMessagesSetup().");
 			}
@@ -539,7 +539,7 @@ namespace  Welririx.Billing
 			}
 			else
 			{
-                result += new Result(this, (long)0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                     "NULL BillTypeMessagesSetup component " +
                     "in CompList in EditBillTypeMessages().");
 			}
@@ -603,7 +603,7 @@ namespace  Welririx.Billing
             }
             else
             {
-                result += new Result(this, (long)0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                     "NULL BillTypeMessagesSetup component " +
                     "in CompList in OpenPopUpinEditMode().");
             }
@@ -631,7 +631,7 @@ namespace  Welririx.Billing
 			}
 			else
 			{
-                result += new Result(this, (long)2, ResultSeverity.Error, "Unable to read resource file " +
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to read resource file " +
                     "in DisplayMessage().");
 			}
 
@@ -701,7 +701,7 @@ namespace  Welririx.Billing
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeMessagesSetupApplet_OnChangeConditionFormulaNullComponent"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("BillTypeMessagesSetupApplet_OnChangeConditionFormulaNullComponent"));
             }
             return result;
         }
