@@ -482,12 +482,12 @@ namespace  Welririx.Billing
 				{
 					result += CloseModalView();
 				}
-				else if(result.Code == 9141995)
+				else if(result.Code == (long)ResultCodes.BillTypeMessagesSetupDupRecord)
 				{
 					result = Result.Success;
                     result += DisplayMessage("DuplicateRecord");
 				}
-                else if(result.Code == 9141994)
+                else if(result.Code == (long)ResultCodes.BillTypeMessagesSetupDateRangeMismatch)
                    {
                          result = Result.Success;
                          result += DisplayMessage("DateMismatch");
@@ -520,17 +520,17 @@ namespace  Welririx.Billing
 				{
 					result += CloseModalView();
 				}
-				else if(result.Code == 9141995)
+				else if(result.Code == (long)ResultCodes.BillTypeMessagesSetupDupRecord)
 				{
 					result = Result.Success;
                     result += DisplayMessage("DuplicateRecord");
 				}
-                else if (result.Code == 9141994)
+                else if (result.Code == (long)ResultCodes.BillTypeMessagesSetupDateRangeMismatch)
                 {
                     result = Result.Success;
                     result += DisplayMessage("DateMismatch");
                 }
-                else if (result.Code == 2018)
+                else if (result.Code == (long)ResultCodes.UpdateFailed)
                 {
                     // Code 2018 keeps the original failure and adds 9141998 on top.
                     result += new Result(this, 9141998,
