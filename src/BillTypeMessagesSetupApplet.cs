@@ -253,7 +253,7 @@ namespace  Welririx.Billing
                     // Right 8428 is edit and 8427 is add; without the matching right the form
                     // still loads but Save is disabled, and OnSaveBillTypeMessagesSetup checks the
                     // same rights again.
-                    if ((result.IsSuccess == true) && (CurrentUser.HasAccess(8428) == false))
+                    if ((result.IsSuccess == true) && (CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeMessages_Modify) == false))
                     {
                         result = result + EnableDisableNavigationButton(
                             "nbBillTypeMessagesSetup", "btnSave", true);
@@ -262,7 +262,7 @@ namespace  Welririx.Billing
                 else
                 {
                     result = result + OpenPopUpInAddMode();
-                    if ((result.IsSuccess == true) && (CurrentUser.HasAccess(8427) == false))
+                    if ((result.IsSuccess == true) && (CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeMessages_Add) == false))
                     {
                         result = result + EnableDisableNavigationButton(
                             "nbBillTypeMessagesSetup", "btnSave", true);
@@ -310,14 +310,14 @@ namespace  Welririx.Billing
 					if (strModeValue.Equals(m_ADDMode))
 					{
 						// Missing right skips the save without an error, leaving the popup open.
-						if (CurrentUser.HasAccess(8427))
+						if (CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeMessages_Add))
 						{
 							result += AddBillTypeMessages();
 						}
 					}
 					else if (strModeValue.Equals(m_EDITMode))
 					{
-						if (CurrentUser.HasAccess(8428))
+						if (CurrentUser.HasAccess((int)CustomUserAccessCodes.Billing_BillTypeMessages_Modify))
 						{
 							result += EditBillTypeMessages();
 						}
