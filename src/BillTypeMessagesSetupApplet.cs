@@ -92,7 +92,7 @@ namespace  Welririx.Billing
 				// A failed NewComponent yields null and is skipped silently, so later handlers
 				// must check the CompList lookup for null.
 				IBillTypeMessagesSetup objBillTypeMessagesSetup = ServerApplication.NewComponent(
-				m_BILLTYPEMESSAGESSetup_Moniker, (IComponent)null, CurrentUser) as IBillTypeMessagesSetup;
+				m_BILLTYPEMESSAGESSetup_Moniker, null, CurrentUser) as IBillTypeMessagesSetup;
 				
 				if ( objBillTypeMessagesSetup != null )
 				{
@@ -463,7 +463,6 @@ namespace  Welririx.Billing
         private Result AddBillTypeMessages()
 		{
 			Result result = Result.Success;
-            string strBillTypeMessages = NullDefault.StringDefault;
 		
 			IBillTypeMessagesSetup objBillTypeMessagesSetup = (IBillTypeMessagesSetup)CompList.GetByID(m_BILLTYPEMESSAGESSetup);	
 		
@@ -559,11 +558,9 @@ namespace  Welririx.Billing
 		{
 			Result result = Result.Success;
 			
-			Command cmdDisable;
-
 			// Button state change is sent as a client command; strNavbar is not passed on, only
 			// the button name.
-			result += Page.AddCommand (cmdDisable = new CmdSetInternalButtonDisabled  (strBtnName , bDisable));
+			result += Page.AddCommand (new CmdSetInternalButtonDisabled  (strBtnName , bDisable));
 			return result;
 		}
 
