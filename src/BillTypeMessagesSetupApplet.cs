@@ -302,9 +302,9 @@ namespace  Welririx.Billing
                     m_SESSION_Mode));
 				// Always false here, so the mode branches below are taken whenever page validation
 				// passed.
-				bool bIsValid = NullDefault.BoolDefault;
+				bool bPopUpRequested = NullDefault.BoolDefault;
 
-				if (result.IsSuccess && (bIsValid == false))
+				if (result.IsSuccess && (bPopUpRequested == false))
 				{
 					// Any mode other than Add or Edit does nothing and still returns success.
 					if (strModeValue.Equals(m_ADDMode))
