@@ -47,9 +47,9 @@ namespace Welririx.Billing
 			{
 				// The Messages component is only registered when creation succeeds; the handlers
 				// below report NULLComponent when it is missing.
-				IMessages Obj = ServerApplication.NewComponent(_messagesMoniker, null, this.CurrentUser) as IMessages;
-				if (Obj != null)
-					CompList.Add(Obj , _MESSAGES);
+				IMessages objMessages = ServerApplication.NewComponent(_messagesMoniker, null, this.CurrentUser) as IMessages;
+				if (objMessages != null)
+					CompList.Add(objMessages , _MESSAGES);
 			}
 			return res;
 		}
