@@ -145,8 +145,8 @@ namespace Welririx.Billing
                 // reuse a value set by an earlier check.
                 p_objCheckDuplicateBillType = null;
             }
-            else if (objResult.Code == 2465997 || objResult.Code == 2465996
-                        || objResult.Code == 2465995)
+            else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent || objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture
+                        || objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
             {
                 // The conflicting record is handed back only when exactly one row was loaded; with
                 // zero or several rows the ref argument becomes null, and callers that read
@@ -388,7 +388,7 @@ namespace Welririx.Billing
                            objResult += this.CloseModalView("ReloadTree");
                         }
                     }
-                    else if (objResult.Code == 2465997 || objResult.Code == 2465995)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent || objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                     {
                         objResult += DisplayMessage("ADDFUTUREExistingCURRENTBillType", m_SCREENTitle, "OnConfirmSaveOriginalBillTypeOnly");
                         // Reset to Success after showing the message so SaveBillType does not
@@ -409,14 +409,14 @@ namespace Welririx.Billing
                             objResult += this.CloseModalView("ReloadTree");
                         }
                     }
-                    else if (objResult.Code == 2465996 || objResult.Code == 2465995)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture || objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                     {
                         objResult += DisplayMessage("ADDCURRENTExistingFUTUREBillType", m_SCREENTitle, "OnConfirmSaveOriginalBillTypeOnly");
                         objResult = Result.Success;
                     }
                 }
             }
-            else if (objResult.Code == 2465995)
+            else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
             {
                 if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
                 {
@@ -433,7 +433,7 @@ namespace Welririx.Billing
             {
                 if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
                 {
-                    if (objResult.Code == 2465996)
+                    if (objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture)
                     {
                         // objCheckDuplicateBillType must be non-null here; it is set by
                         // CheckDuplicateBillType for this conflict code.
@@ -454,7 +454,7 @@ namespace Welririx.Billing
                 }
                 else if (p_OriginalBillType.EffectiveDate <= System.DateTime.Today)
                 {
-                    if (objResult.Code == 2465997)
+                    if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent)
                     {
                         if (p_OriginalBillType.BillingFamily == objCheckDuplicateBillType.BillingFamily)
                         {
@@ -611,7 +611,7 @@ namespace Welririx.Billing
                         objResult += this.CloseModalView("ReloadTree");
                     }
                 }
-                else if (objResult.Code == 2465996)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture)
                 {
                     objResult = Result.Success;
                     // objCheckDuplicateBillType is non-null only when a single conflicting record
@@ -625,7 +625,7 @@ namespace Welririx.Billing
                         objResult += this.OpenMessageBox(ServerApplication.Strings.LoadLocalString("ManageBillTypeApplet_BillingFamilyCannotOverwrite", objCheckDuplicateBillType.BillingFamily.ToString()), CmdShowMessageBox.MessageBoxType.YesNo);
                     }
                 }
-                else if (objResult.Code == 2465995)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                 {
                     // Inside the future-date branch this test is always true, so the "current"
                     // message cannot be shown here.
@@ -656,12 +656,12 @@ namespace Welririx.Billing
                             objResult += this.CloseModalView("ReloadTree");
                         }
                     }
-                    else if (objResult.Code == 2465996)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture)
                     {
                         objResult = Result.Success;
                         objResult += CheckDependencyForUpdate(objCheckDuplicateBillType, p_OriginalBillType, "ADDCURRENTExistingFUTUREBillType");
                     }
-                    else if (objResult.Code == 2465995)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                     {
                         if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
                         {
@@ -675,7 +675,7 @@ namespace Welririx.Billing
                         }
                     }
                 }
-                else if (objResult.Code == 2465997)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent)
                 {
                     objResult = Result.Success;
                     if (p_OriginalBillType.BillingFamily == objCheckDuplicateBillType.BillingFamily)
@@ -687,7 +687,7 @@ namespace Welririx.Billing
                         objResult += this.OpenMessageBox(ServerApplication.Strings.LoadLocalString("ManageBillTypeApplet_BillingFamilyCannotOverwrite", objCheckDuplicateBillType.BillingFamily.ToString()), CmdShowMessageBox.MessageBoxType.YesNo);
                     }
                 }
-                else if (objResult.Code == 2465995)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                 {
                     if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
                     {
@@ -742,7 +742,7 @@ namespace Welririx.Billing
                             objResult += this.CloseModalView("ReloadTree");
                         }
                     }
-                    else if (objResult.Code == 2465997 || objResult.Code == 2465995)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent || objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                     {
                         objResult = Result.Success;
                         objResult += DisplayMessage("ADDFUTUREExistingCURRENTBillType", m_SCREENTitle, "OnConfirmSaveOriginalBillTypeOnly");
@@ -760,14 +760,14 @@ namespace Welririx.Billing
                             objResult += this.CloseModalView("ReloadTree");
                         }
                     }
-                    else if (objResult.Code == 2465996)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture)
                     {
                         objResult = Result.Success;
                         objResult += DisplayMessage("ADDCURRENTExistingFUTUREBillType", m_SCREENTitle, "OnConfirmSaveOriginalBillTypeOnly");
                     }
                 }
             }
-            else if (objResult.Code == 2465995)
+            else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
             {
                 objResult = Result.Success;
                 if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
@@ -779,7 +779,7 @@ namespace Welririx.Billing
                     objResult += DisplayMessage("MORETHANONECurrentRecord", m_SCREENTitle, NullDefault.StringDefault);
                 }
             }
-            else if (objResult.Code == 2465997)
+            else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent)
             {
                 objResult = Result.Success;
                 if (p_OriginalBillType.BillingFamily == objCheckDuplicateBillType.BillingFamily)
@@ -791,7 +791,7 @@ namespace Welririx.Billing
                     objResult += this.OpenMessageBox(ServerApplication.Strings.LoadLocalString("ManageBillTypeApplet_CreateBillTypeSetup", objCheckDuplicateBillType.BillingFamily.ToString()), CmdShowMessageBox.MessageBoxType.YesNo);
                 }
             }
-            else if (objResult.Code == 2465996)
+            else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture)
             {
                 objResult = Result.Success;
                 if (p_OriginalBillType.BillingFamily == objCheckDuplicateBillType.BillingFamily)
@@ -829,7 +829,7 @@ namespace Welririx.Billing
                         objResult += this.CloseModalView("ReloadTree");
                     }
                 }
-                else if (objResult.Code == 2465997)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent)
                 {
                     objResult = Result.Success;
                     if (p_OriginalBillType.BillingFamily == objCheckDuplicateBillType.BillingFamily)
@@ -841,7 +841,7 @@ namespace Welririx.Billing
                         objResult += this.OpenMessageBox(ServerApplication.Strings.LoadLocalString("ManageBillTypeApplet_BillingFamilyCannotOverwrite", objCheckDuplicateBillType.BillingFamily.ToString()), CmdShowMessageBox.MessageBoxType.YesNo);
                     }
                 }
-                else if (objResult.Code == 2465995)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                 {
                     if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
                     {
@@ -871,12 +871,12 @@ namespace Welririx.Billing
                             objResult += this.CloseModalView("ReloadTree");
                         }
                     }
-                    else if (objResult.Code == 2465997)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateCurrent)
                     {
                         objResult = Result.Success;
                         objResult += CheckDependencyForUpdate(objCheckDuplicateBillType, p_OriginalBillType, "ADDFUTUREExistingCURRENTBillType");
                     }
-                    else if (objResult.Code == 2465995)
+                    else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                     {
                         if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
                         {
@@ -890,7 +890,7 @@ namespace Welririx.Billing
                         }
                     }
                 }
-                else if (objResult.Code == 2465996)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateFuture)
                 {
                     objResult = Result.Success;
                     if (p_OriginalBillType.BillingFamily == objCheckDuplicateBillType.BillingFamily)
@@ -902,7 +902,7 @@ namespace Welririx.Billing
                         objResult += this.OpenMessageBox(ServerApplication.Strings.LoadLocalString("ManageBillTypeApplet_BillingFamilyCannotOverwrite", objCheckDuplicateBillType.BillingFamily.ToString()), CmdShowMessageBox.MessageBoxType.YesNo);
                     }
                 }
-                else if (objResult.Code == 2465995)
+                else if (objResult.Code == (long)ResultCodes.BillTypeDuplicateMoreThanOne)
                 {
                     if (p_OriginalBillType.EffectiveDate > System.DateTime.Today)
                     {
