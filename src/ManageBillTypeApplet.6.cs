@@ -189,12 +189,12 @@ namespace Welririx.Billing
         /// <summary>
         /// This method checks to ensure the Maximum amount should not be less than the minimum amount.
         /// </summary>
-        /// <param name="p_bIsMaxGreater"></param>
+        /// <param name="p_bIsMaxSmaller"></param>
         /// <returns></returns>
-        private Welririx.Core.Result CheckPenaltyMinMaxAmount(out bool p_bIsMaxGreater)
+        private Welririx.Core.Result CheckPenaltyMinMaxAmount(out bool p_bIsMaxSmaller)
         {
             Welririx.Core.Result objResult = Result.Success;
-            bool bIsMaxGreater = false;
+            bool bIsMaxSmaller = false;
             string sMessage = NullDefault.StringDefault;
             // A null or empty control value counts as 0.
             decimal dPenaltyMinAmt = Converter.CastToDecimal(GetControlValueContaining(m_PENALTYMINAMTEditBox));
@@ -211,14 +211,14 @@ namespace Welririx.Billing
                     if (objResult.IsSuccess)
                     {
                         objResult += this.Page.AddCommand(new CmdSetValidationMsg(GetDecoratedName(m_PENALTYMAXAMTEditBox), sMessage));
-                        bIsMaxGreater = true;
+                        bIsMaxSmaller = true;
                     }
                 }
             }
 
-            // Despite its name, the out flag is true when the maximum is smaller than the minimum,
+            // The out flag is true when the maximum is smaller than the minimum,
             // meaning a validation message was placed on the maximum box.
-            p_bIsMaxGreater = bIsMaxGreater;
+            p_bIsMaxSmaller = bIsMaxSmaller;
 
             return objResult;
         }
